@@ -1,0 +1,30 @@
+using UnityEngine;
+using System.Collections;
+
+public class Act2Script : MonoBehaviour {
+
+	public ScientistScript creator;
+	public BowmanScript robot;
+	public Animator scrollAnimator;
+	
+	// Use this for initialization
+	void Start () {
+		scrollAnimator.SetBool("startScrolling", true);
+	}
+
+	public void messageScrollEnd()
+	{
+		// Stops the scroll animator, then sends the scientist and the robot walking.
+		scrollAnimator.enabled = false;
+		float targetXLocation = 8;
+		float moveTime = 20;
+		
+		float distanceFromCreator = Mathf.Abs(creator.transform.position.x - robot.transform.position.x);
+		creator.moveToTime(moveTime, targetXLocation);
+		
+		robot.legsAnimator.SetBool("walk", true);
+		robot.handsAnimator.SetBool("walk", true);
+		Hashtable args = iTween.Hash("easeType", "linear", "time", targetXLocation, "x", (moveTime - distanceFromCreator));
+		iTween.MoveTo(robot.gameObject, args);
+	}
+}
