@@ -529,6 +529,10 @@ public class BowmanScript : MonoBehaviour {
                 }
 
                 bowmanSupport.SetActive(true);
+                UITipsScript tips = GameObject.FindGameObjectWithTag("GameController").GetComponent<TouchesScript>().uiTips;
+                if (tips != null) {
+                    tips.didLadder = true;
+                }
                 _moveVector = _slowMoveVector;
                 bowmanSupport.transform.position = supportArrow.transform.position;
 

@@ -19,6 +19,10 @@ public class TouchesScript : MonoBehaviour
 	
 	public RectTransform arrowOptionsButton;
 	public Animator arrowButtonsAnimator;
+	/// <summary>
+	/// The tutorial tips of the level, or null where it has none.
+	/// </summary>
+	public UITipsScript uiTips;
 	
 	public float orthoZoomSpeed = 0.01f;
 	
@@ -190,9 +194,9 @@ public class TouchesScript : MonoBehaviour
 			// If the bow finger was lifted, the pull is released with a zero vector.
 			if(!foundTouchFinger)
 			{
-				if(this._bowTouchId != -1)
+				if(this._bowTouchId != -1 && bowman.pullBowInDirection(Vector2.zero) && this.uiTips != null)
 				{
-					bowman.pullBowInDirection(Vector2.zero);
+					this.uiTips.didReleaseBow = true;
 				}
 				this._bowTouchId = -1;
 			}
@@ -209,6 +213,10 @@ public class TouchesScript : MonoBehaviour
 		// A pinch cancels any bow pull, so zoom gestures never fire arrows.
 		if(didZoomCamera)
 		{
+			if(this.uiTips != null)
+			{
+				this.uiTips.didZoom = true;
+			}
 			if(this._bowTouchId != -1)
 			{
 				bowman.pullBowInDirection(Vector2.zero);
@@ -292,6 +300,10 @@ public class TouchesScript : MonoBehaviour
 		this._ignoreTouch = true;
 		this.hideArrowsMenu();
 		GameState.sharedInstance().bowman.moveInDirection(1);
+		if(this.uiTips != null)
+		{
+			this.uiTips.didMoveRight = true;
+		}
 	}
 	
 	public void moveLeft()
@@ -299,6 +311,10 @@ public class TouchesScript : MonoBehaviour
 		this._ignoreTouch = true;
 		this.hideArrowsMenu();
 		GameState.sharedInstance().bowman.moveInDirection(-1);
+		if(this.uiTips != null)
+		{
+			this.uiTips.didMoveLeft = true;
+		}
 	}
 	
 	public void pauseButtonDown()
@@ -327,6 +343,10 @@ public class TouchesScript : MonoBehaviour
 		this._ignoreTouch = true;
 		this.hideArrowsMenu();
 		GameState.sharedInstance().bowman.jump();
+		if(this.uiTips != null)
+		{
+			this.uiTips.didJump = true;
+		}
 	}
 	
 	public void goToLevels()

@@ -1,0 +1,378 @@
+// The scenes, built in code with the engine stand-in, in their plainest working form (blank
+// placeholder art). Each object holds what its scripts' fields, Find paths, tags and layers ask for.
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Scenes
+{
+	/// <summary>Clears the scene and builds the named one; false for an unknown name.</summary>
+	public static bool Build(string name)
+	{
+		Action build = name switch
+		{
+			"MainScene" => mainScene,
+			"IntroScene" => introScene,
+			"Level1" or "Level2" or "Level3" or "Level4" => () => level(name),
+			"TheEnd" => theEnd,
+			_ => null
+		};
+		if (build == null)
+		{
+			return false;
+		}
+		Engine.Clear();
+		Application.loadedLevelName = name;
+		Application.requestedLevel = null;
+		build();
+		return true;
+	}
+
+	private static GameObject make(string name, Transform parent = null, float x = 0, float y = 0, int layer = 0, string tag = "Untagged")
+	{
+		var go = new GameObject(name) { layer = layer, tag = tag };
+		go.transform.parent = parent;
+		go.transform.localPosition = new Vector3(x, y, 0);
+		return go;
+	}
+
+	private static GameObject ui(string name, Transform parent, string tag = "Untagged")
+	{
+		GameObject go = make(name, parent, tag: tag);
+		go.AddComponent<RectTransform>();
+		return go;
+	}
+
+	private static SpriteRenderer sprite(string name, Transform parent, float x = 0, float y = 0) => make(name, parent, x, y).AddComponent<SpriteRenderer>();
+
+	private static T box<T>(GameObject go, float width, float height, bool trigger = false) where T : Collider2D, new()
+	{
+		var collider = go.AddComponent<T>();
+		collider.isTrigger = trigger;
+		if (collider is BoxCollider2D b)
+		{
+			b.size = new Vector2(width, height);
+		}
+		else
+		{
+			(collider as CircleCollider2D).radius = width;
+		}
+		return collider;
+	}
+
+	private static Rigidbody2D body(GameObject go, bool kinematic, float mass = 1)
+	{
+		var rb = go.AddComponent<Rigidbody2D>();
+		rb.isKinematic = kinematic;
+		rb.mass = mass;
+		return rb;
+	}
+
+	private static Text text(string name, Transform parent, string value = "") 
+	{
+		var t = ui(name, parent).AddComponent<Text>();
+		t.text = value;
+		return t;
+	}
+
+	private static Button button(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
+	{
+		var b = ui(name, parent).AddComponent<Button>();
+		b.onClick.AddListener(onClick);
+		return b;
+	}
+
+	private static Camera camera(float x = 0, float y = 0)
+	{
+		GameObject go = make("Main Camera", null, x, y, tag: "MainCamera");
+		go.transform.position = new Vector3(x, y, -10);
+		return go.AddComponent<Camera>();
+	}
+
+	private static ScientistScript scientist(float x, float y)
+	{
+		GameObject go = make("Scientist", null, x, y);
+		go.AddComponent<Animator>();
+		var script = go.AddComponent<ScientistScript>();
+		script.eyesClosed = sprite("eyes", go.transform);
+		script.head = make("head", go.transform, 0, 0.5f).transform;
+		return script;
+	}
+
+	private static void mainScene()
+	{
+		camera();
+		var menu = make("MainSceneUI").AddComponent<MainSceneUI>();
+		menu.nrOfLevels = 4;
+		menu.yellowComputerLeds = new[] { sprite("yellowLed1", menu.transform), sprite("yellowLed2", menu.transform), sprite("yellowLed3", menu.transform) };
+		menu.greenComputerLeds = new[] { sprite("greenLed1", menu.transform), sprite("greenLed2", menu.transform) };
+		Transform canvas = ui("Canvas", null).transform;
+		menu.buttonsPanel = ui("ButtonsPanel", canvas).transform;
+		GameObject levelButton = ui("LevelButton", null);
+		levelButton.AddComponent<Button>();
+		text("Text", levelButton.transform);
+		ui("Image", levelButton.transform).AddComponent<Image>();
+		for (int i = 1; i <= 3; i++)
+		{
+			ui("lock" + i, levelButton.transform).AddComponent<Image>();
+		}
+		menu.levelButtonPrefab = Engine.MakePrefab(levelButton.transform);
+		menu.targetPoint = make("TargetPoint", null, 12).transform;
+		menu.scientist = scientist(0.91574f, -1.5618f);
+	}
+
+	private static void introScene()
+	{
+		camera();
+		var intro = make("IntroSceneUI").AddComponent<IntroSceneUI>();
+		intro._renderers = new[] { sprite("image1", intro.transform), sprite("image2", intro.transform), sprite("image3", intro.transform) };
+		Transform canvas = ui("Canvas", null).transform;
+		intro.skipBtnText = text("Text", button("Skip", canvas, intro.skipButtonPressed).transform, "Skip");
+		intro.nextBtnText = text("Text", button("Next", canvas, intro.showImageAtIndex).transform, "Next");
+	}
+
+	/// <summary>An archer with every part BowmanScript and ArrowRopeHandler use.</summary>
+	private static BowmanScript archer(string name, float x, float y)
+	{
+		GameObject go = make(name, null, x, y, 9);
+		body(go, false, 3);
+		box<BoxCollider2D>(go, 0.6f, 1.2f);
+		go.AddComponent<AudioSource>();
+		go.AddComponent<AudioSource>();
+		go.AddComponent<LineRenderer>();
+		go.AddComponent<DistanceJoint2D>();
+		go.AddComponent<ArrowRopeHandler>();
+		var bowman = go.AddComponent<BowmanScript>();
+		bowman.moveForce = 300;
+		bowman.maxVelocity = 3;
+		box<BoxCollider2D>(make("groundChecker", go.transform, 0, -0.65f), 0.5f, 0.1f);
+		Transform upperBody = make("upperBody", go.transform, 0, 0.2f).transform;
+		bowman.upperBody = upperBody;
+		bowman.head = make("head", upperBody, 0, 0.3f).transform;
+		GameObject hands = make("hands", upperBody);
+		bowman.hands = hands.transform;
+		bowman.handsAnimator = hands.AddComponent<Animator>();
+		bowman.bow_pull_arm = sprite("bow_pull_arm", upperBody, 0.1f, 0.1f);
+		bowman.bow_hold_arm = sprite("bow_hold_arm", upperBody, 0.1f, 0.1f);
+		GameObject legs = make("legs", go.transform, 0, -0.4f);
+		bowman.legs = legs.transform;
+		bowman.legsAnimator = legs.AddComponent<Animator>();
+		bowman.trajectoryContainer = make("trajectory", upperBody, 0.27f, 0.15f);
+		bowman.trajectoryPoints = new Transform[5];
+		for (int i = 0; i < 5; i++)
+		{
+			bowman.trajectoryPoints[i] = sprite("point" + i, bowman.trajectoryContainer.transform).transform;
+		}
+		bowman.bowmanSupport = sprite("bowmanSupport", go.transform).gameObject;
+		bowman.arrowPrefab = arrowPrefab();
+		return bowman;
+	}
+
+	private static Transform arrowPrefab()
+	{
+		GameObject explosion = make("Explosion");
+		explosion.AddComponent<AudioSource>();
+		explosion.AddComponent<Animator>().enabled = false;
+		explosion.AddComponent<DestroyerScript>().destroyDelay = 0.5f;
+
+		GameObject arrow = make("Arrow", null, 0, 0, 8);
+		var script = arrow.AddComponent<ArrowScript>();
+		script.explosionPrefab = Engine.MakePrefab(explosion.transform);
+		script._hitAnimator = arrow.AddComponent<Animator>();
+		script.arrowRenderer = arrow.AddComponent<SpriteRenderer>();
+		script.arrowTypeMarks = new[] { sprite("normalMark", arrow.transform), sprite("bombMark", arrow.transform, 0.2f), sprite("ropeMark", arrow.transform, -0.3f) };
+		GameObject tail = make("tail", arrow.transform, -0.26f, 0, 20);
+		script.arrowTail = box<BoxCollider2D>(tail, 0.12f, 0.08f);
+		script.arrowTail.enabled = false;
+		// With this mass one frame of the bow's force gives the speed the trajectory preview uses.
+		body(arrow, true, 430 / (0.2f * 60));
+		box<BoxCollider2D>(arrow, 0.64f, 0.08f).enabled = false;
+		for (int i = 0; i < 3; i++)
+		{
+			arrow.AddComponent<AudioSource>();
+		}
+		return Engine.MakePrefab(arrow.transform);
+	}
+
+	private static WallScript wall(string name, float x, float y, float width, float height, WallScript.WallType type, string tag = "Untagged", Transform parent = null)
+	{
+		GameObject go = make(name, parent, x, y, 18, tag);
+		body(go, true);
+		box<BoxCollider2D>(go, width, height);
+		var script = go.AddComponent<WallScript>();
+		script.type = type;
+		return script;
+	}
+
+	private static void level(string name)
+	{
+		Camera cam = camera();
+		var cms = cam.gameObject.AddComponent<CameraMoveScript>();
+		cms.mapLeftMargin = make("LeftMargin", null, -15).transform;
+		cms.mapRightMargin = make("RightMargin", null, 15).transform;
+		cms.mapBottomMargin = make("BottomMargin", null, 0, -5).transform;
+		cms.mapTopMargin = make("TopMargin", null, 0, 10).transform;
+
+		if (name == "Level2")
+		{
+			// Built before the player's archer, whose Start then runs last and makes him the one
+			// the level follows.
+			var act = make("Act").AddComponent<Act2Script>();
+			act.scrollAnimator = make("Scroll").AddComponent<Animator>();
+			act.creator = scientist(-12, 5);
+			act.robot = archer("Robot", -11, 5);
+			box<BoxCollider2D>(make("Balcony", null, -11, 4.3f, 10), 4, 0.4f);
+		}
+		BowmanScript bowman = archer("Bowman", -6, -3.4f);
+
+		GameObject face = make("Interface", tag: "GameController");
+		var touches = face.AddComponent<TouchesScript>();
+		Transform canvas = ui("Canvas", face.transform).transform;
+		touches.pauseCanvas = ui("PausePanel", canvas);
+		touches.gameplayCanvas = ui("GameplayPanel", canvas);
+		touches.completedCanvas = ui("CompletedPanel", canvas);
+		touches.failedCanvas = ui("FailedPanel", canvas);
+		GameObject arrows = ui("ButtonArrows", touches.gameplayCanvas.transform);
+		touches.arrowOptionsButton = (RectTransform)arrows.transform;
+		GameObject arrowsPanel = ui("ArrowsButtonPanel", arrows.transform);
+		touches.arrowButtonsAnimator = arrowsPanel.AddComponent<Animator>();
+		var options = new[] { BowmanScript.ArrowType.ArrowTypeNormal, BowmanScript.ArrowType.ArrowTypeBomb, BowmanScript.ArrowType.ArrowTypeRope };
+		for (int i = 0; i < options.Length; i++)
+		{
+			int option = (int)options[i];
+			button("ButtonOpt" + (i + 1), arrowsPanel.transform, () => touches.didSelectArrowOption(option));
+		}
+
+		box<BoxCollider2D>(make("Ground", null, 0, -4.5f, 10), 40, 1);
+		wall("Wall", 4, -1, 1, 6, WallScript.WallType.WallTypeNomal);
+		GameObject chip = make("Chip", null, -4, -3.4f);
+		chip.AddComponent<Animator>();
+		chip.AddComponent<AudioSource>();
+		box<CircleCollider2D>(chip, 0.3f, 0, true);
+		chip.AddComponent<ChipScript>();
+		GameObject win = make("LevelEnd", null, 12, -3);
+		box<BoxCollider2D>(win, 1, 2, true);
+		win.AddComponent<LevelEndTrigger>();
+
+		if (name == "Level1")
+		{
+			level1(touches, bowman, cms);
+		}
+		else
+		{
+			levelParts();
+		}
+	}
+
+	private static void level1(TouchesScript touches, BowmanScript bowman, CameraMoveScript cms)
+	{
+		var act = make("Act").AddComponent<Act1Script>();
+		act.creator = scientist(-9, -3.4f);
+		act.robot = bowman;
+		act.scrollAnimator = make("Scroll").AddComponent<Animator>();
+		act.bow = sprite("Bow", null, -8, -3.4f).gameObject;
+		act.cms = cms;
+
+		GameObject tips = ui("Tips", touches.transform.Find("Canvas"));
+		for (int i = 1; i <= 6; i++)
+		{
+			ui("Tip" + i, tips.transform, "MovingPlatform");
+		}
+		sprite("LadderTip", tips.transform).tag = "Respawn";
+		touches.uiTips = tips.AddComponent<UITipsScript>();
+	}
+
+	private static void levelParts()
+	{
+		GameObject demo = make("ArrowsDemo", null, -2, 2);
+		GameObject openMenu = make("OpenMenuDemo", demo.transform);
+		openMenu.AddComponent<Animator>();
+		sprite("tut_hand", openMenu.transform, 0, -0.9f);
+		foreach (string arrow in new[] { "NormalArrow", "RopeArrow", "BombArrow" })
+		{
+			make(arrow, demo.transform).AddComponent<Animator>();
+		}
+		demo.AddComponent<ArrowsDemoScript>();
+
+		WallScript rotor = wall("Rotor", -12, 3, 2, 0.3f, WallScript.WallType.WallTypeRotor);
+		rotor.startAnimationOnPlay = true;
+		rotor.rotationSpeed = 4;
+		rotor.rotations = 1;
+		WallScript platform = wall("Platform", 7, 0, 2, 0.3f, WallScript.WallType.WallTypePlatform, "MovingPlatform");
+		platform.startAnimationOnPlay = true;
+		platform.platformVector = new Vector2(3, 0);
+		platform.platformMoveTime = 3;
+
+		var geared = make("GearedPlatform", null, -9, 0).AddComponent<GearedPlatformScript>();
+		geared.rotationSpeed = 2;
+		geared.sideNrOfBlocks = 5;
+		geared.edgeNrOfBlocks = 3;
+		geared.wallPercent = 50;
+		geared.gear1 = make("gear1", geared.transform, 0, 1.5f);
+		geared.gear2 = make("gear2", geared.transform, 0, -1.5f);
+		geared.link = make("Link", geared.transform, 0, -1.5f);
+		wall("Wall", 0.5f, 0, 0.3f, 0.3f, WallScript.WallType.WallTypeGearedPlatform, "MovingPlatform", geared.link.transform);
+		sprite("linkRenderWall", geared.link.transform, 0.5f);
+		sprite("linkRenderStone", geared.link.transform, 0.5f);
+		box<BoxCollider2D>(make("Ledge", null, -7.9f, -1.6f, 10), 0.6f, 0.2f);
+		GameObject stone = make("Stone", null, -7.9f, -1.25f, 12);
+		body(stone, false, 2);
+		box<BoxCollider2D>(stone, 0.5f, 0.5f);
+		box<CircleCollider2D>(stone, 1, 0, true);
+		stone.AddComponent<WallScript>();
+
+		var turret = make("Turret", null, 9, -3.5f).AddComponent<TurretAI>();
+		turret.gameObject.AddComponent<Animator>();
+		turret.gameObject.AddComponent<AudioSource>();
+		body(turret.gameObject, false);
+		box<BoxCollider2D>(turret.gameObject, 0.8f, 0.8f);
+		GameObject radar = make("Radar", turret.transform);
+		box<CircleCollider2D>(radar, 3, 0, true);
+		radar.AddComponent<TurretRadar>();
+		turret.turretRadar = radar.transform;
+		turret.wayPoints = new[] { new Vector2(8, 0), new Vector2(11, 0) };
+		turret.pauseBetweenPoints = 1;
+		turret.maxSpeed = 2;
+		turret.forceMultiplier = 5;
+		turret.hostile = true;
+		turret.initialyPowered = false;
+
+		WallScript battery = wall("Battery", 1, -3.5f, 0.8f, 0.8f, WallScript.WallType.WallTypeBattery);
+		battery.GetComponent<Rigidbody2D>().isKinematic = false;
+		GameObject slot = make("BatterySlot", null, 2.5f, -3.5f);
+		box<BoxCollider2D>(slot, 0.6f, 1, true);
+		var trigger = slot.AddComponent<BatteryTriggerScript>();
+		trigger.batteryPositionOffset = new Vector3(0, 0.1f, 0);
+		trigger.batteryZRotation = 90;
+		trigger.delegateObject = turret.gameObject;
+		trigger.functionName = "powerOn";
+
+		GameObject teleport = make("Teleport", null, -2, -8);
+		box<BoxCollider2D>(teleport, 2, 1, true);
+		var tp = teleport.AddComponent<TeleportScript>();
+		tp.teleportPoint = make("TeleportPoint", null, -2, 6).transform;
+
+		var holder = make("Holder", null, 2, 6).AddComponent<HolderScript>();
+		holder.gameObject.AddComponent<LineRenderer>();
+		holder.lineRendererTarget = make("HolderTarget", null, 2, 3).transform;
+
+		GameObject lose = make("LoseTrigger", null, 0, -12);
+		box<BoxCollider2D>(lose, 60, 1, true);
+		lose.AddComponent<LevelEndTrigger>().triggerLose = true;
+	}
+
+	private static void theEnd()
+	{
+		camera();
+		box<BoxCollider2D>(make("Ground", null, 0, -4.5f, 10), 40, 1);
+		var end = make("End").AddComponent<EndScript>();
+		end.creator = scientist(-2, -3.4f);
+		end.robot = archer("Robot", -6, -3.4f);
+		end.scrollAnimator = make("Scroll").AddComponent<Animator>();
+		Transform canvas = ui("Canvas", null).transform;
+		end.messagesScroll = ui("Messages", canvas).AddComponent<ScrollRect>();
+		Button menuButton = button("MainMenuButton", canvas, end.mainMenuBtnPressed);
+		end.mainMenuBtnText = text("Text", menuButton.transform, "Main menu");
+		menuButton.gameObject.SetActive(false);
+	}
+}

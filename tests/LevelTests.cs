@@ -1,0 +1,418 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class LevelTests : SceneTest
+{
+	private static Rigidbody2D Body => Bowman.GetComponent<Rigidbody2D>();
+
+	[Fact]
+	public void J11_Walk()
+	{
+		Load("Level3");
+		Call("Interface", "moveRight");
+		Seconds(0.5f);
+		Assert.True(Bowman.transform.position.x > -5);
+		Assert.InRange(Body.velocity.x, 1, Bowman.maxVelocity + 2);
+		Assert.True(Bowman.legsAnimator.GetBool("walk"));
+		Assert.Equal(0, Bowman.legs.eulerAngles.y);
+
+		Call("Interface", "moveLeft");
+		Step();
+		Assert.True(Body.velocity.x < 0);
+		Assert.Equal(180, Bowman.legs.eulerAngles.y);
+		Assert.Equal(180, Bowman.upperBody.eulerAngles.y);
+
+		Call("Interface", "stopMoving");
+		Step();
+		Assert.Equal(0, Body.velocity.x);
+		Assert.False(Bowman.legsAnimator.GetBool("walk"));
+	}
+
+	[Fact]
+	public void J12_Jump()
+	{
+		Load("Level3");
+		float ground = Bowman.transform.position.y;
+		Call("Interface", "jump");
+		Step(5);
+		float speed = Body.velocity.y;
+		Assert.True(speed > 0);
+		Call("Interface", "jump");
+		Step();
+		Assert.True(Body.velocity.y < speed);
+		Seconds(1.5f);
+		Assert.Equal(ground, Bowman.transform.position.y, 2);
+		Call("Interface", "jump");
+		Step();
+		Assert.True(Body.velocity.y > 0);
+	}
+
+	[Fact]
+	public void J13_AimAndShoot()
+	{
+		Load("Level3");
+		Input.SetTouch(0, 640, 360);
+		Step();
+		Input.SetTouch(0, 600, 360);
+		Step();
+		Input.SetTouch(0, 560, 360);
+		Step();
+		Input.SetTouch(0, 300, 360);
+		Step();
+		Assert.True(Bowman.bow_pull_arm.enabled);
+		Assert.True(Bowman.trajectoryContainer.activeSelf);
+		Assert.Equal(0, Bowman.bow_pull_arm.transform.localEulerAngles.z);
+		Vector3 firstPoint = Bowman.trajectoryPoints[0].position - Bowman.trajectoryContainer.transform.position;
+		Assert.Equal(120 * 0.2f * 0.1f, firstPoint.x, 3);
+
+		Input.LiftTouch(0);
+		Step(2);
+		ArrowScript arrow = FreeArrows().Single();
+		Assert.Null(arrow.transform.parent);
+		Assert.Equal(24, arrow.GetComponent<Rigidbody2D>().velocity.x, 2);
+		Assert.False(Bowman.trajectoryContainer.activeSelf);
+		Assert.NotNull(Bowman.bow_pull_arm.transform.Find("Arrow"));
+	}
+
+	[Fact]
+	public void J14_ArrowSticks()
+	{
+		Load("Level3");
+		ArrowScript arrow = ShootAtWall();
+		Assert.True(arrow.didHit);
+		Assert.Equal("Wall", arrow.transform.parent.name);
+		Assert.Null(arrow.GetComponent<Rigidbody2D>());
+		Assert.Equal(3.5f, arrow.transform.TransformPoint(new Vector3(0.32f, 0, 0)).x, 2);
+		Vector3 stuckAt = arrow.transform.position;
+		Seconds(1);
+		Assert.Equal(stuckAt, arrow.transform.position);
+	}
+
+	[Fact]
+	public void J15_StandOnArrows()
+	{
+		Load("Level3");
+		ArrowScript arrow = ShootAtWall();
+		Assert.False(Bowman.bowmanSupport.activeSelf);
+		Bowman.transform.position = arrow.arrowTail.transform.position + new Vector3(0, 1, 0);
+		Seconds(1);
+		Assert.True(Bowman.bowmanSupport.activeSelf);
+		Assert.Equal(arrow.arrowTail.transform.position, Bowman.bowmanSupport.transform.position);
+		Call("Interface", "moveLeft");
+		Step();
+		Assert.Equal(-300 * 0.5f / 3 / 60, Body.velocity.x, 3);
+	}
+
+	[Fact]
+	public void J16_ArrowMenu()
+	{
+		Load("Level3");
+		Get<SpriteRenderer>("ArrowsDemo/OpenMenuDemo/tut_hand").transform.localPosition = new Vector3(0, -1.3f, 0);
+		Step();
+		Assert.Equal(0.62f, Get<SpriteRenderer>("ArrowsDemo/OpenMenuDemo/tut_hand").material.floats["_Length"], 3);
+		Call("Interface", "showArrowOptions");
+		Assert.True(Get<Animator>("Interface/Canvas/GameplayPanel/ButtonArrows/ArrowsButtonPanel").GetBool("showArrows"));
+		Press("Interface/Canvas/GameplayPanel/ButtonArrows/ArrowsButtonPanel/ButtonOpt2");
+		Assert.Equal(BowmanScript.ArrowType.ArrowTypeBomb, Bowman.arrowType);
+		Assert.Equal(BowmanScript.ArrowType.ArrowTypeBomb, Get<ArrowScript>("Bowman/upperBody/bow_pull_arm/Arrow").arrowType);
+		Assert.True(Find("ArrowsDemo/BombArrow").activeSelf);
+		Assert.False(Find("ArrowsDemo/OpenMenuDemo").activeSelf);
+	}
+
+	[Fact]
+	public void J17_BombArrow()
+	{
+		Load("Level3");
+		ArrowScript arrow = ShootAtWall(BowmanScript.ArrowType.ArrowTypeBomb);
+		Bowman.transform.position = new Vector3(2.5f, -3.4f, 0);
+		Assert.True(arrow.bombIsArmed);
+		Seconds(0.7f);
+		Assert.NotNull(arrow);
+		while (arrow != null)
+		{
+			Step();
+		}
+		Assert.Equal(20, Body.velocity.magnitude, 2);
+		Assert.True(Body.velocity.x < 0);
+		Assert.NotNull(Find("Explosion"));
+		Seconds(0.6f);
+		Assert.Null(Find("Explosion"));
+	}
+
+	[Fact]
+	public void J18_RopeArrow()
+	{
+		Load("Level3");
+		ArrowScript arrow = ShootAtWall(BowmanScript.ArrowType.ArrowTypeRope);
+		var joint = Bowman.GetComponent<DistanceJoint2D>();
+		var line = Bowman.GetComponent<LineRenderer>();
+		Assert.True(joint.enabled);
+		Assert.Equal(Get<Rigidbody2D>("Wall"), joint.connectedBody);
+		Assert.Equal(2, line.positions.Length);
+		Call("Interface", "moveRight");
+		Seconds(0.5f);
+		Assert.Equal(9, line.positions.Length);
+
+		Call("Interface", "stopMoving");
+		Bowman.transform.position = new Vector3(-8, 3, 0);
+		Step();
+		Call("Interface", "moveRight");
+		Step();
+		float swing = Body.velocity.x;
+		Step();
+		Assert.NotEqual(0, swing);
+		Assert.Equal(swing, Body.velocity.x);
+
+		Call("Interface", "jump");
+		Call("Interface", "jump");
+		Assert.False(joint.enabled);
+		Assert.False(line.enabled);
+	}
+
+	[Fact]
+	public void J19_ArrowCleanup()
+	{
+		Load("Level3");
+		Drag(640, 360, 600, 360, 500, 260);
+		ArrowScript flying = FreeArrows().Single();
+		Seconds(2);
+		Assert.NotNull(flying);
+		Seconds(5);
+		Assert.True(flying == null);
+
+		Drag(640, 360, 600, 360, 600, 380);
+		ArrowScript resting = FreeArrows().Single();
+		Seconds(7);
+		Assert.NotNull(resting);
+		Seconds(1.2f);
+		Assert.True(resting == null);
+	}
+
+	[Fact]
+	public void J20_Camera()
+	{
+		Load("Level3");
+		Camera camera = Camera.main;
+		Assert.Equal(7.5f, camera.orthographicSize);
+		Assert.Equal(2.5f, camera.transform.position.y);
+		Seconds(4);
+		Assert.Equal(3.2f, camera.orthographicSize);
+		Assert.Equal(-6, camera.transform.position.x, 2);
+		Assert.Equal(-1.8f, camera.transform.position.y, 2);
+
+		Input.SetTouch(0, 500, 360);
+		Input.SetTouch(1, 700, 360);
+		Step();
+		Input.SetTouch(0, 550, 360);
+		Input.SetTouch(1, 650, 360);
+		Step();
+		Assert.Equal(4.2f, camera.orthographicSize, 3);
+	}
+
+	[Fact]
+	public void J21_PauseResumeReplayNext()
+	{
+		Load("MainScene");
+		PlayerPrefs.SetFloat("Level1", 20);
+		PlayerPrefs.SetFloat("Level2", 20);
+		Load("MainScene");
+		Press("Canvas/ButtonsPanel/button2");
+		Step(2);
+		Assert.Equal("Level3", Application.loadedLevelName);
+
+		Call("Interface", "pauseButtonPressed");
+		Assert.Equal(0, Time.timeScale);
+		Call("Interface", "resumeGame");
+		Assert.Equal(1, Time.timeScale);
+		Call("Interface", "replayLevel");
+		Step(2);
+		Assert.Equal("Level3", Application.loadedLevelName);
+		Call("Interface", "goToNextLevel");
+		Step(2);
+		Assert.Equal("Level4", Application.loadedLevelName);
+		Call("Interface", "goToNextLevel");
+		Step();
+		Assert.Equal("MainScene", Application.loadedLevelName);
+
+		for (int i = 1; i <= 4; i++)
+		{
+			PlayerPrefs.SetFloat("Level" + i, 20);
+		}
+		Load("MainScene");
+		Press("Canvas/ButtonsPanel/button3");
+		Step(2);
+		Call("Interface", "goToNextLevel");
+		Step(2);
+		Assert.Equal("TheEnd", Application.loadedLevelName);
+		Load("Level4");
+		Call("Interface", "goToNextLevel");
+		Step();
+		Assert.Equal("MainScene", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void J22_LevelEnd()
+	{
+		Load("Level3");
+		Seconds(1);
+		Bowman.transform.position = new Vector3(12, -3.4f, 0);
+		Step();
+		Assert.Equal(0, Time.timeScale);
+		Assert.True(Find("Interface/Canvas/CompletedPanel").activeSelf);
+		Assert.False(Find("Interface/Canvas/GameplayPanel").activeSelf);
+		Assert.InRange(PlayerPrefs.GetFloat("Level3"), 1, 1.1f);
+		Assert.Equal(1, PlayerPrefs.GetInt("cLevel2"));
+
+		Time.timeScale = 1;
+		Load("Level3");
+		Bowman.transform.position = new Vector3(0, -12, 0);
+		Step();
+		Assert.True(Find("Interface/Canvas/FailedPanel").activeSelf);
+		Assert.False(Find("Interface/Canvas/CompletedPanel").activeSelf);
+	}
+
+	[Fact]
+	public void J23_Chips()
+	{
+		Load("Level3");
+		Call("Interface", "moveRight");
+		Seconds(0.8f);
+		Call("Interface", "moveLeft");
+		Seconds(0.8f);
+		Call("Interface", "moveRight");
+		Seconds(0.8f);
+		Assert.Equal(1, GameState.sharedInstance().collectedChips);
+		Assert.True(Get<Animator>("Chip").GetBool("collect"));
+		Bowman.transform.position = new Vector3(12, -3.4f, 0);
+		Step();
+		Assert.Equal(2, PlayerPrefs.GetInt("cLevel2"));
+	}
+
+	[Fact]
+	public void J24_MovingWalls()
+	{
+		Load("Level3");
+		Transform platform = Find("Platform").transform;
+		Bowman.transform.position = new Vector3(7, 0.8f, 0);
+		Seconds(1);
+		Assert.Equal(platform, Bowman.transform.parent);
+		Assert.Equal(8, platform.position.x, 1);
+		Assert.Equal(platform.position.x, Bowman.transform.position.x, 1);
+		Assert.NotEqual(0, Find("Rotor").transform.eulerAngles.z);
+		Seconds(3);
+		Assert.Equal(9, platform.position.x, 1);
+		Assert.Equal(-2, Get<Rigidbody2D>("Stone").velocity.x);
+	}
+
+	[Fact]
+	public void J25_GearedPlatform()
+	{
+		Load("Level3");
+		Transform geared = Find("GearedPlatform").transform;
+		var links = Enumerable.Range(0, geared.childCount).Select(geared.GetChild).Where(t => t.name == "Link").ToArray();
+		Assert.Equal(16, links.Length);
+		Assert.Equal(8, links.Count(l => l.Find("Wall").gameObject.layer == 12 && !l.Find("linkRenderWall").gameObject.activeSelf));
+		Assert.Equal(new Vector3(-8.5f, -1.5f, 0), links[0].Find("Wall").position);
+		Seconds(1.5f);
+		Assert.NotEqual(0, Find("gear1").transform.eulerAngles.z);
+		Seconds(1.55f);
+		Assert.Equal(1.5f, links[0].localPosition.y, 2);
+		Seconds(2.5f);
+		Assert.Equal(180, links[0].eulerAngles.z, 1);
+		Assert.Equal(-9.5f, links[0].Find("Wall").position.x, 2);
+	}
+
+	[Fact]
+	public void J26_Battery()
+	{
+		Load("Level3");
+		Get<Rigidbody2D>("Battery").velocity = new Vector2(3, 0);
+		Seconds(1.5f);
+		Transform battery = Find("Battery").transform;
+		Assert.True(battery.GetComponent<Rigidbody2D>().isKinematic);
+		Assert.Equal(new Vector3(2.5f, -3.4f, 0), battery.position);
+		Assert.Equal(90, battery.eulerAngles.z, 2);
+		Assert.True(Get<TurretAI>("Turret").powered);
+	}
+
+	[Fact]
+	public void J27_Teleport()
+	{
+		Load("Level3");
+		Transform stone = Find("Stone").transform;
+		stone.position = new Vector3(-2, -8, 0);
+		stone.eulerAngles = new Vector3(0, 0, 30);
+		Step();
+		Assert.Equal(new Vector3(-2, 6, 0), stone.position);
+		Assert.Equal(0, stone.eulerAngles.z);
+		Assert.Equal(Vector2.zero, stone.GetComponent<Rigidbody2D>().velocity);
+
+		Bowman.transform.position = new Vector3(-2, -8, 0);
+		Step();
+		Assert.True(Bowman.transform.position.y < -8);
+	}
+
+	[Fact]
+	public void J28_Turret()
+	{
+		Load("Level3");
+		var turret = Get<TurretAI>("Turret");
+		Seconds(1);
+		Assert.False(turret.powered);
+		Assert.Equal(0, turret.GetComponent<AudioSource>().volume);
+		Assert.Equal(-3.6f, turret.transform.position.y, 2);
+
+		Call("Turret", "powerOn");
+		Assert.Equal(0, turret.GetComponent<Rigidbody2D>().gravityScale);
+		Seconds(3);
+		Assert.True(turret.transform.position.y > -3);
+
+		Vector3 placed = turret.transform.position + new Vector3(-2, 0, 0);
+		Bowman.transform.position = placed;
+		Step(12);
+		Assert.True(Get<TurretRadar>("Turret/Radar").enemyInSight);
+		Assert.True(turret.GetComponent<Animator>().GetBool("fire"));
+		Assert.InRange(Find("Turret/Radar").transform.eulerAngles.z, 320, 340);
+		Assert.True(Bowman.transform.position.x < placed.x);
+	}
+
+	[Fact]
+	public void J30_HolderLine()
+	{
+		Load("Level3");
+		Find("HolderTarget").transform.position = new Vector3(5, 5, 0);
+		Step();
+		var line = Get<LineRenderer>("Holder");
+		Assert.Equal(new Vector3(2, 6, 0), line.positions[0]);
+		Assert.Equal(new Vector3(5, 5, 0), line.positions[1]);
+	}
+
+	[Fact]
+	public void J31_AtractPair()
+	{
+		var pair = new AtractPair(new GameObject("a"), new GameObject("b"));
+		System.Threading.Thread.Sleep(5500);
+		Assert.False(pair.effectEnded);
+		System.Threading.Thread.Sleep(1000);
+		Assert.True(pair.effectEnded);
+	}
+
+	[Fact]
+	public void J32_ArrowLink()
+	{
+		Load("Level3");
+		Transform arrow = Object.Instantiate(Bowman.arrowPrefab);
+		arrow.position = new Vector3(1, 1, 0);
+		Step();
+		var script = arrow.GetComponent<ArrowScript>();
+		script.nextLink = new GameObject("link").transform;
+		script.nextLink.position = new Vector3(-3, 1, 0);
+		script.preventBreak();
+		Assert.Equal(0.1f, script.nextLink.position.x, 4);
+		Assert.Equal(1, script.nextLink.position.y, 4);
+		script.nextLink.position = new Vector3(0.3f, 1.1f, 0);
+		script.preventBreak();
+		Assert.Equal(new Vector3(0.3f, 1.1f, 0), script.nextLink.position);
+	}
+}
