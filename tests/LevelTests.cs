@@ -415,4 +415,173 @@ public class LevelTests : SceneTest
 		script.preventBreak();
 		Assert.Equal(new Vector3(0.3f, 1.1f, 0), script.nextLink.position);
 	}
+
+	[Fact]
+	public void J29_TutorialTips()
+	{
+		Load("Level1");
+		Assert.Equal(1, ShownTip());
+		PressWithFinger("jump");
+		Assert.Equal(1, ShownTip());
+		PressWithFinger("moveLeft");
+		PressWithFinger("moveRight");
+		Assert.Equal(2, ShownTip());
+		Seconds(0.5f);
+		PressWithFinger("jump");
+		Assert.Equal(3, ShownTip());
+
+		Seconds(3);
+		Input.SetTouch(0, 500, 360);
+		Input.SetTouch(1, 700, 360);
+		Step();
+		Input.SetTouch(0, 550, 360);
+		Step();
+		Input.LiftTouch(0);
+		Input.LiftTouch(1);
+		Step();
+		Assert.Equal(4, ShownTip());
+
+		ArrowScript arrow = ShootAtWall();
+		Assert.Equal(5, ShownTip());
+		Assert.True(Find("Interface/Canvas/Tips/LadderTip").activeSelf);
+		Assert.NotNull(Get<iTween>("Interface/Canvas/Tips/LadderTip"));
+		Bowman.transform.position = arrow.arrowTail.transform.position + new Vector3(0, 1, 0);
+		Seconds(1);
+		Assert.Equal(6, ShownTip());
+		Assert.False(Find("Interface/Canvas/Tips/LadderTip").activeSelf);
+
+		Call("Interface/Canvas/Tips", "endLevel1Tips");
+		Assert.Equal(0, ShownTip());
+	}
+
+	private static int ShownTip() => Enumerable.Range(1, 6).SingleOrDefault(i => Find("Interface/Canvas/Tips/Tip" + i).activeSelf);
+
+	/// <summary>A UI button pressed with a finger, as on the device: the finger goes down with the press.</summary>
+	private static void PressWithFinger(string method)
+	{
+		Input.SetTouch(5, 40, 40);
+		Call("Interface", method);
+		Step();
+		Input.LiftTouch(5);
+		Call("Interface", "stopMoving");
+		Step();
+	}
+
+	[Fact]
+	public void Bow_AShortPullCancelsTheShot()
+	{
+		Load("Level3");
+		Drag(640, 360, 600, 360, 599, 360);
+		Assert.Empty(FreeArrows());
+		Assert.False(Find("Bowman/upperBody/bow_pull_arm/Arrow").activeSelf);
+		Assert.False(Bowman.bow_pull_arm.enabled);
+	}
+
+	[Fact]
+	public void Touches_AUiPressOrAPauseIsNoBowTouch()
+	{
+		Load("Level3");
+		Call("Interface", "moveRight");
+		Drag(640, 360, 600, 360, 480, 360);
+		Assert.Empty(FreeArrows());
+
+		Call("Interface", "pauseButtonDown");
+		Call("Interface", "pauseButtonPressed");
+		Drag(640, 360, 600, 360, 480, 360);
+		Assert.Empty(FreeArrows());
+		Assert.False(Bowman.bow_pull_arm.enabled);
+	}
+
+	[Fact]
+	public void ArrowCap_AFixedWallKeepsTen_AMovingWallFive()
+	{
+		Load("Level3");
+		foreach (var (wall, cap) in new[] { (Get<WallScript>("Wall"), 10), (Get<WallScript>("Battery"), 5) })
+		{
+			var arrows = Enumerable.Range(0, cap + 1).Select(_ => Object.Instantiate(Bowman.arrowPrefab).gameObject).ToArray();
+			foreach (var arrow in arrows)
+			{
+				wall.addArrow(arrow);
+			}
+			Step();
+			Assert.Equal(new[] { 0 }, Enumerable.Range(0, arrows.Length).Where(i => arrows[i] == null));
+		}
+	}
+
+	[Fact]
+	public void Bomb_PushesBodiesInItsRadiusOnly()
+	{
+		Load("Level3");
+		ArrowScript arrow = ShootAtWall(BowmanScript.ArrowType.ArrowTypeBomb);
+		Transform stone = Find("Stone").transform;
+		stone.position = arrow.transform.position + new Vector3(-1, 0.3f, 0);
+		stone.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+		while (arrow != null)
+		{
+			Step();
+		}
+		Assert.Equal(30, stone.GetComponent<Rigidbody2D>().velocity.magnitude, 2);
+		Assert.Equal(Vector2.zero, Get<Rigidbody2D>("Battery").velocity);
+		Assert.Equal(0, Body.velocity.x);
+	}
+
+	[Fact]
+	public void Camera_StaysInTheMargins_AndPinchInItsBounds()
+	{
+		Load("Level3");
+		Seconds(4);
+		Bowman.transform.position = new Vector3(14, -3.4f, 0);
+		Seconds(1);
+		Assert.Equal(15 - 3.2f * 1280 / 720, Camera.main.transform.position.x, 2);
+
+		Input.SetTouch(0, 600, 360);
+		Input.SetTouch(1, 680, 360);
+		Step();
+		Input.SetTouch(0, 200, 360);
+		Input.SetTouch(1, 1080, 360);
+		Step();
+		Assert.Equal(3.2f, Camera.main.orthographicSize);
+		Input.SetTouch(0, 640, 360);
+		Input.SetTouch(1, 641, 360);
+		Step();
+		Assert.Equal(7.5f, Camera.main.orthographicSize);
+	}
+
+	[Fact]
+	public void Turret_GoesBackToItsFirstWaypointAfterTheLast()
+	{
+		Load("Level3");
+		Transform turret = Find("Turret").transform;
+		Call("Turret", "powerOn");
+		foreach (float x in new[] { 8f, 11f, 8f })
+		{
+			int frames = 0;
+			while (((Vector2)turret.position - new Vector2(x, 0)).magnitude >= 1)
+			{
+				Assert.True(++frames < 1200);
+				Step();
+			}
+			Seconds(0.5f);
+		}
+	}
+
+	[Fact]
+	public void LevelEnd_KeepsTheBestChipsAndTime()
+	{
+		Load("Level3");
+		Bowman.transform.position = Find("Chip").transform.position;
+		Step(2);
+		Bowman.transform.position = new Vector3(12, -3.4f, 0);
+		Step();
+		float best = PlayerPrefs.GetFloat("Level3");
+		Assert.Equal(2, PlayerPrefs.GetInt("cLevel2"));
+
+		Time.timeScale = 1;
+		Load("Level3");
+		Seconds(2);
+		Bowman.transform.position = new Vector3(12, -3.4f, 0);
+		Step();
+		Assert.Equal(best, PlayerPrefs.GetFloat("Level3"));
+		Assert.Equal(2, PlayerPrefs.GetInt("cLevel2"));
+	}
 }
