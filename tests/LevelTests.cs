@@ -213,7 +213,6 @@ public class LevelTests : SceneTest
 	[Fact]
 	public void J21_PauseResumeReplayNext()
 	{
-		Load("MainScene");
 		PlayerPrefs.SetFloat("Level1", 20);
 		PlayerPrefs.SetFloat("Level2", 20);
 		Load("MainScene");
@@ -293,16 +292,20 @@ public class LevelTests : SceneTest
 	public void J24_MovingWalls()
 	{
 		Load("Level3");
+		Bowman.transform.position = new Vector3(-8.5f, 2.8f, 0);
+		Seconds(1.2f);
+		Assert.Equal(-2, Get<Rigidbody2D>("Stone").velocity.x);
+		Assert.True(Bowman.transform.position.x < -8.55f);
+		Assert.NotEqual(0, Find("Rotor").transform.eulerAngles.z);
+
 		Transform platform = Find("Platform").transform;
-		Bowman.transform.position = new Vector3(7, 0.8f, 0);
+		Bowman.transform.position = platform.position + new Vector3(0, 0.8f, 0);
 		Seconds(1);
 		Assert.Equal(platform, Bowman.transform.parent);
-		Assert.Equal(8, platform.position.x, 1);
+		Assert.Equal(9.2f, platform.position.x, 1);
 		Assert.Equal(platform.position.x, Bowman.transform.position.x, 1);
-		Assert.NotEqual(0, Find("Rotor").transform.eulerAngles.z);
-		Seconds(3);
-		Assert.Equal(9, platform.position.x, 1);
-		Assert.Equal(-2, Get<Rigidbody2D>("Stone").velocity.x);
+		Seconds(1.5f);
+		Assert.Equal(9.3f, platform.position.x, 1);
 	}
 
 	[Fact]
