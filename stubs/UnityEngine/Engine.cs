@@ -104,7 +104,7 @@ namespace UnityEngine
 				if (obj is GameObject go)
 				{
 					go.transform.parentTo(null);
-					foreach (var script in go.GetComponentsInTree())
+					foreach (var script in go.scriptsInTree())
 					{
 						script.call("OnDestroy", null);
 					}
@@ -119,8 +119,8 @@ namespace UnityEngine
 			}
 		}
 
-		private static IEnumerable<MonoBehaviour> GetComponentsInTree(this GameObject go) =>
-			go.components.OfType<MonoBehaviour>().Concat(go.transform.children.ToArray().SelectMany(c => c.gameObject.GetComponentsInTree())).ToArray();
+		private static IEnumerable<MonoBehaviour> scriptsInTree(this GameObject go) =>
+			go.components.OfType<MonoBehaviour>().Concat(go.transform.children.ToArray().SelectMany(c => c.gameObject.scriptsInTree())).ToArray();
 
 		private static void markDestroyed(GameObject go)
 		{

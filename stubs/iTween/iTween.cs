@@ -66,7 +66,7 @@ public class iTween : MonoBehaviour
 			case Kind.MoveBy:
 				_from = t.position;
 				// The offset is in the object's own space, as a turned object moves along its axes.
-				_to = _from + rotate(new Vector3(number(_args, "x", 0), number(_args, "y", 0), number(_args, "z", 0)), t.eulerAngles);
+				_to = _from + Matrix.apply(t.worldRotation(), new Vector3(number(_args, "x", 0), number(_args, "y", 0), number(_args, "z", 0)));
 				break;
 			case Kind.RotateTo:
 				_from = t.eulerAngles;
@@ -82,21 +82,6 @@ public class iTween : MonoBehaviour
 				_to = new Vector3(number(_args, "alpha", 0), 0, 0);
 				break;
 		}
-	}
-
-	// Turns an offset by Euler angles as the engine applies them: z, then x, then y.
-	private static Vector3 rotate(Vector3 v, Vector3 euler)
-	{
-		double r = Math.PI / 180, x = v.x, y = v.y, z = v.z;
-		double c = Math.Cos(euler.z * r), s = Math.Sin(euler.z * r);
-		(x, y) = (x * c - y * s, x * s + y * c);
-		c = Math.Cos(euler.x * r);
-		s = Math.Sin(euler.x * r);
-		(y, z) = (y * c - z * s, y * s + z * c);
-		c = Math.Cos(euler.y * r);
-		s = Math.Sin(euler.y * r);
-		(x, z) = (x * c + z * s, -x * s + z * c);
-		return new Vector3((float)x, (float)y, (float)z);
 	}
 
 	private static float closest(float from, float to) => from + ((to - from) % 360 + 540) % 360 - 180;
