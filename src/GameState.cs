@@ -57,6 +57,9 @@ public class GameState
 		return PlayerPrefs.GetFloat("Level" + level) > 0;
 	}
 
+	/// <summary>
+	/// False while no level count is known, as in a level scene started on its own.
+	/// </summary>
 	public bool didCompleteAllLevels()
 	{
 		for(int i=1; i<=this.nrOfLevels; i++)
@@ -66,6 +69,6 @@ public class GameState
 				return false;
 			}
 		}
-		return true;
+		return this.nrOfLevels > 0;
 	}
 }

@@ -194,9 +194,12 @@ public class TouchesScript : MonoBehaviour
 			// If the bow finger was lifted, the pull is released with a zero vector.
 			if(!foundTouchFinger)
 			{
-				if(this._bowTouchId != -1 && bowman.pullBowInDirection(Vector2.zero) && this.uiTips != null)
+				if(this._bowTouchId != -1)
 				{
-					this.uiTips.didReleaseBow = true;
+					if(bowman.pullBowInDirection(Vector2.zero) && this.uiTips != null)
+					{
+						this.uiTips.didReleaseBow = true;
+					}
 				}
 				this._bowTouchId = -1;
 			}

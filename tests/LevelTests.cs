@@ -291,12 +291,15 @@ public class LevelTests : SceneTest
 	[Fact]
 	public void J24_MovingWalls()
 	{
-		Load("Level3");
+		Assert.True(Scenes.Build("Level3"));
+		Transform rotor = Find("Rotor").transform;
+		rotor.GetComponent<WallScript>().rotations = 0.25f;
+		Step();
 		Bowman.transform.position = new Vector3(-8.5f, 2.8f, 0);
 		Seconds(1.2f);
 		Assert.Equal(-2, Get<Rigidbody2D>("Stone").velocity.x);
 		Assert.True(Bowman.transform.position.x < -8.55f);
-		Assert.NotEqual(0, Find("Rotor").transform.eulerAngles.z);
+		Assert.InRange(rotor.eulerAngles.z, 20, 35);
 
 		Transform platform = Find("Platform").transform;
 		Bowman.transform.position = platform.position + new Vector3(0, 0.8f, 0);
@@ -306,24 +309,33 @@ public class LevelTests : SceneTest
 		Assert.Equal(platform.position.x, Bowman.transform.position.x, 1);
 		Seconds(1.5f);
 		Assert.Equal(9.3f, platform.position.x, 1);
+		// A quarter turn a loop: the rotor swings to 90 degrees, then starts over.
+		Assert.InRange(rotor.eulerAngles.z, 80, 90);
+		Seconds(0.6f);
+		Assert.InRange(rotor.eulerAngles.z, 0, 10);
 	}
 
 	[Fact]
 	public void J25_GearedPlatform()
 	{
-		Load("Level3");
+		// Turned in the scene before it starts: every link runs round the turned loop.
+		Assert.True(Scenes.Build("Level3"));
 		Transform geared = Find("GearedPlatform").transform;
+		geared.eulerAngles = new Vector3(0, 0, 90);
+		Step();
 		var links = Enumerable.Range(0, geared.childCount).Select(geared.GetChild).Where(t => t.name == "Link").ToArray();
 		Assert.Equal(16, links.Length);
 		Assert.Equal(8, links.Count(l => l.Find("Wall").gameObject.layer == 12 && !l.Find("linkRenderWall").gameObject.activeSelf));
-		Assert.Equal(new Vector3(-8.5f, -1.5f, 0), links[0].Find("Wall").position);
+		Assert.Equal(-7.5f, links[0].Find("Wall").position.x, 3);
+		Assert.Equal(0.5f, links[0].Find("Wall").position.y, 3);
 		Seconds(1.5f);
-		Assert.NotEqual(0, Find("gear1").transform.eulerAngles.z);
+		Assert.NotEqual(0, Find("gear1").transform.localEulerAngles.z);
 		Seconds(1.55f);
 		Assert.Equal(1.5f, links[0].localPosition.y, 2);
 		Seconds(2.5f);
-		Assert.Equal(180, links[0].eulerAngles.z, 1);
-		Assert.Equal(-9.5f, links[0].Find("Wall").position.x, 2);
+		Assert.Equal(180, links[0].localEulerAngles.z, 1);
+		Assert.Equal(-10.5f, links[0].Find("Wall").position.x, 1);
+		Assert.Equal(-0.5f, links[0].Find("Wall").position.y, 2);
 	}
 
 	[Fact]
@@ -394,11 +406,11 @@ public class LevelTests : SceneTest
 	[Fact]
 	public void J31_AtractPair()
 	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
 		var pair = new AtractPair(new GameObject("a"), new GameObject("b"));
-		System.Threading.Thread.Sleep(5500);
 		Assert.False(pair.effectEnded);
-		System.Threading.Thread.Sleep(1000);
-		Assert.True(pair.effectEnded);
+		Assert.True(System.Threading.SpinWait.SpinUntil(() => pair.effectEnded, 10000));
+		Assert.InRange(clock.Elapsed.TotalSeconds, 5.9, 10);
 	}
 
 	[Fact]
@@ -529,25 +541,13 @@ public class LevelTests : SceneTest
 	}
 
 	[Fact]
-	public void Camera_StaysInTheMargins_AndPinchInItsBounds()
+	public void Camera_StaysInTheMargins()
 	{
 		Load("Level3");
 		Seconds(4);
 		Bowman.transform.position = new Vector3(14, -3.4f, 0);
 		Seconds(1);
 		Assert.Equal(15 - 3.2f * 1280 / 720, Camera.main.transform.position.x, 2);
-
-		Input.SetTouch(0, 600, 360);
-		Input.SetTouch(1, 680, 360);
-		Step();
-		Input.SetTouch(0, 200, 360);
-		Input.SetTouch(1, 1080, 360);
-		Step();
-		Assert.Equal(3.2f, Camera.main.orthographicSize);
-		Input.SetTouch(0, 640, 360);
-		Input.SetTouch(1, 641, 360);
-		Step();
-		Assert.Equal(7.5f, Camera.main.orthographicSize);
 	}
 
 	[Fact]

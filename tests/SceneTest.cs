@@ -42,9 +42,6 @@ public abstract class SceneTest
 
 	protected static void Press(string path) => Get<UnityEngine.UI.Button>(path).onClick.Invoke();
 
-	protected static T Field<T>(object target, string name) =>
-		(T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
-
 	protected static BowmanScript Bowman => GameState.sharedInstance().bowman;
 
 	/// <summary>A finger put down, dragged through the points a frame each, then lifted.</summary>

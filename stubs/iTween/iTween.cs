@@ -20,6 +20,8 @@ public class iTween : MonoBehaviour
 	private Kind _kind;
 	private Hashtable _args;
 	private Vector3 _from, _to;
+	// The part of a MoveBy's offset moved so far, along the object's own axes.
+	private Vector3 _moved;
 	private float _time, _elapsed;
 	private string _loopType = "none";
 	private bool _done;
@@ -53,7 +55,8 @@ public class iTween : MonoBehaviour
 	private static float number(Hashtable args, string key, float fallback) =>
 		args.ContainsKey(key) ? Convert.ToSingle(args[key]) : fallback;
 
-	// Where this run starts and ends: a world position, local Euler angles or an alpha in x.
+	// Where this run starts and ends: a world position, the moved part of an offset, local Euler
+	// angles or an alpha in x.
 	private void begin()
 	{
 		Transform t = transform;
@@ -64,9 +67,8 @@ public class iTween : MonoBehaviour
 				_to = new Vector3(number(_args, "x", _from.x), number(_args, "y", _from.y), number(_args, "z", _from.z));
 				break;
 			case Kind.MoveBy:
-				_from = t.position;
-				// The offset is in the object's own space, as a turned object moves along its axes.
-				_to = _from + Matrix.apply(t.worldRotation(), new Vector3(number(_args, "x", 0), number(_args, "y", 0), number(_args, "z", 0)));
+				_from = Vector3.zero;
+				_to = new Vector3(number(_args, "x", 0), number(_args, "y", 0), number(_args, "z", 0));
 				break;
 			case Kind.RotateTo:
 				_from = t.eulerAngles;
@@ -117,16 +119,7 @@ public class iTween : MonoBehaviour
 		if (_loopType == "loop")
 		{
 			_elapsed = 0;
-			if (_kind == Kind.RotateBy || _kind == Kind.MoveBy)
-			{
-				Vector3 step = _to - _from;
-				_from = _to;
-				_to = _from + step;
-			}
-			else
-			{
-				apply(_from);
-			}
+			apply(_from);
 			return;
 		}
 		if (_loopType == "pingPong")
@@ -149,8 +142,13 @@ public class iTween : MonoBehaviour
 		switch (_kind)
 		{
 			case Kind.MoveTo:
-			case Kind.MoveBy:
 				transform.position = value;
+				break;
+			case Kind.MoveBy:
+				// Each frame moves by its share of the offset, along the object's own axes as they
+				// are now, so the object moves with a parent that moves or turns.
+				transform.position += Matrix.apply(transform.worldRotation(), value - _moved);
+				_moved = value;
 				break;
 			case Kind.RotateTo:
 				transform.eulerAngles = value;
