@@ -45,19 +45,20 @@ public static class Scenes
 
 	private static SpriteRenderer sprite(string name, Transform parent, float x = 0, float y = 0) => make(name, parent, x, y).AddComponent<SpriteRenderer>();
 
-	private static T box<T>(GameObject go, float width, float height, bool trigger = false) where T : Collider2D, new()
+	/// <summary>A box of width by height, or a circle of radius width.</summary>
+	private static T collider<T>(GameObject go, float width, float height, bool trigger = false) where T : Collider2D, new()
 	{
-		var collider = go.AddComponent<T>();
-		collider.isTrigger = trigger;
-		if (collider is BoxCollider2D b)
+		var shape = go.AddComponent<T>();
+		shape.isTrigger = trigger;
+		if (shape is BoxCollider2D b)
 		{
 			b.size = new Vector2(width, height);
 		}
 		else
 		{
-			(collider as CircleCollider2D).radius = width;
+			(shape as CircleCollider2D).radius = width;
 		}
-		return collider;
+		return shape;
 	}
 
 	private static Rigidbody2D body(GameObject go, bool kinematic, float mass = 1)
@@ -136,7 +137,7 @@ public static class Scenes
 	{
 		GameObject go = make(name, null, x, y, 9);
 		body(go, false, 3);
-		box<BoxCollider2D>(go, 0.6f, 1.2f);
+		collider<BoxCollider2D>(go, 0.6f, 1.2f);
 		go.AddComponent<AudioSource>();
 		go.AddComponent<AudioSource>();
 		go.AddComponent<LineRenderer>();
@@ -145,7 +146,7 @@ public static class Scenes
 		var bowman = go.AddComponent<BowmanScript>();
 		bowman.moveForce = 300;
 		bowman.maxVelocity = 3;
-		box<BoxCollider2D>(make("groundChecker", go.transform, 0, -0.65f), 0.5f, 0.1f);
+		collider<BoxCollider2D>(make("groundChecker", go.transform, 0, -0.65f), 0.5f, 0.1f);
 		Transform upperBody = make("upperBody", go.transform, 0, 0.2f).transform;
 		bowman.upperBody = upperBody;
 		bowman.head = make("head", upperBody, 0, 0.3f).transform;
@@ -182,11 +183,11 @@ public static class Scenes
 		script.arrowRenderer = arrow.AddComponent<SpriteRenderer>();
 		script.arrowTypeMarks = new[] { sprite("normalMark", arrow.transform), sprite("bombMark", arrow.transform, 0.2f), sprite("ropeMark", arrow.transform, -0.3f) };
 		GameObject tail = make("tail", arrow.transform, -0.26f, 0, 20);
-		script.arrowTail = box<BoxCollider2D>(tail, 0.12f, 0.08f);
+		script.arrowTail = collider<BoxCollider2D>(tail, 0.12f, 0.08f);
 		script.arrowTail.enabled = false;
 		// With this mass one frame of the bow's force gives the speed the trajectory preview uses.
 		body(arrow, true, 430 / (0.2f * 60));
-		box<BoxCollider2D>(arrow, 0.64f, 0.08f).enabled = false;
+		collider<BoxCollider2D>(arrow, 0.64f, 0.08f).enabled = false;
 		for (int i = 0; i < 3; i++)
 		{
 			arrow.AddComponent<AudioSource>();
@@ -198,7 +199,7 @@ public static class Scenes
 	{
 		GameObject go = make(name, parent, x, y, 18, tag);
 		body(go, true);
-		box<BoxCollider2D>(go, width, height);
+		collider<BoxCollider2D>(go, width, height);
 		var script = go.AddComponent<WallScript>();
 		script.type = type;
 		return script;
@@ -221,9 +222,9 @@ public static class Scenes
 			act.scrollAnimator = make("Scroll").AddComponent<Animator>();
 			act.creator = scientist(-12, 5);
 			act.robot = archer("Robot", -11, 5);
-			box<BoxCollider2D>(make("Balcony", null, -11, 4.3f, 10), 4, 0.4f);
+			collider<BoxCollider2D>(make("Balcony", null, -11, 4.3f, 10), 4, 0.4f);
 		}
-		BowmanScript bowman = archer("Bowman", -6, -3.4f);
+		BowmanScript bowman = archer("Archer", -6, -3.4f);
 
 		GameObject face = make("Interface", tag: "GameController");
 		var touches = face.AddComponent<TouchesScript>();
@@ -232,6 +233,16 @@ public static class Scenes
 		touches.gameplayCanvas = ui("GameplayPanel", canvas);
 		touches.completedCanvas = ui("CompletedPanel", canvas);
 		touches.failedCanvas = ui("FailedPanel", canvas);
+		// The panels' buttons, bound as the scene binds them.
+		GameObject pause = touches.pauseCanvas, gameplay = touches.gameplayCanvas;
+		button("Pause", gameplay.transform, () => { touches.pauseButtonPressed(); pause.SetActive(true); gameplay.SetActive(false); });
+		button("Resume", pause.transform, () => { touches.resumeGame(); pause.SetActive(false); gameplay.SetActive(true); });
+		foreach (GameObject panel in new[] { pause, touches.completedCanvas, touches.failedCanvas })
+		{
+			button("Replay", panel.transform, touches.replayLevel);
+			button("Levels", panel.transform, touches.goToLevels);
+		}
+		button("Next", touches.completedCanvas.transform, touches.goToNextLevel);
 		GameObject arrows = ui("ButtonArrows", touches.gameplayCanvas.transform);
 		touches.arrowOptionsButton = (RectTransform)arrows.transform;
 		GameObject arrowsPanel = ui("ArrowsButtonPanel", arrows.transform);
@@ -243,15 +254,15 @@ public static class Scenes
 			button("ButtonOpt" + (i + 1), arrowsPanel.transform, () => touches.didSelectArrowOption(option));
 		}
 
-		box<BoxCollider2D>(make("Ground", null, 0, -4.5f, 10), 40, 1);
+		collider<BoxCollider2D>(make("Ground", null, 0, -4.5f, 10), 40, 1);
 		wall("Wall", 4, -1, 1, 6, WallScript.WallType.WallTypeNomal);
 		GameObject chip = make("Chip", null, -4, -3.4f);
 		chip.AddComponent<Animator>();
 		chip.AddComponent<AudioSource>();
-		box<CircleCollider2D>(chip, 0.3f, 0, true);
+		collider<CircleCollider2D>(chip, 0.3f, 0, true);
 		chip.AddComponent<ChipScript>();
 		GameObject win = make("LevelEnd", null, 12, -3);
-		box<BoxCollider2D>(win, 1, 2, true);
+		collider<BoxCollider2D>(win, 1, 2, true);
 		win.AddComponent<LevelEndTrigger>();
 
 		if (name == "Level1")
@@ -314,20 +325,20 @@ public static class Scenes
 		wall("Wall", 0.5f, 0, 0.3f, 0.3f, WallScript.WallType.WallTypeGearedPlatform, "MovingPlatform", geared.link.transform);
 		sprite("linkRenderWall", geared.link.transform, 0.5f);
 		sprite("linkRenderStone", geared.link.transform, 0.5f);
-		box<BoxCollider2D>(make("Ledge", null, -7.9f, -1.6f, 10), 0.6f, 0.2f);
+		collider<BoxCollider2D>(make("Ledge", null, -7.9f, -1.6f, 10), 0.6f, 0.2f);
 		GameObject stone = make("Stone", null, -7.9f, -1.25f, 12);
 		body(stone, false, 2);
-		box<BoxCollider2D>(stone, 0.5f, 0.5f);
-		box<CircleCollider2D>(stone, 1, 0, true);
+		collider<BoxCollider2D>(stone, 0.5f, 0.5f);
+		collider<CircleCollider2D>(stone, 1, 0, true);
 		stone.AddComponent<WallScript>();
 
 		var turret = make("Turret", null, 9, -3.5f).AddComponent<TurretAI>();
 		turret.gameObject.AddComponent<Animator>();
 		turret.gameObject.AddComponent<AudioSource>();
 		body(turret.gameObject, false);
-		box<BoxCollider2D>(turret.gameObject, 0.8f, 0.8f);
+		collider<BoxCollider2D>(turret.gameObject, 0.8f, 0.8f);
 		GameObject radar = make("Radar", turret.transform);
-		box<CircleCollider2D>(radar, 3, 0, true);
+		collider<CircleCollider2D>(radar, 3, 0, true);
 		radar.AddComponent<TurretRadar>();
 		turret.turretRadar = radar.transform;
 		turret.wayPoints = new[] { new Vector2(8, 0), new Vector2(11, 0) };
@@ -340,31 +351,37 @@ public static class Scenes
 		WallScript battery = wall("Battery", 1, -3.5f, 0.8f, 0.8f, WallScript.WallType.WallTypeBattery);
 		battery.GetComponent<Rigidbody2D>().isKinematic = false;
 		GameObject slot = make("BatterySlot", null, 2.5f, -3.5f);
-		box<BoxCollider2D>(slot, 0.6f, 1, true);
+		collider<BoxCollider2D>(slot, 0.6f, 1, true);
 		var trigger = slot.AddComponent<BatteryTriggerScript>();
 		trigger.batteryPositionOffset = new Vector3(0, 0.1f, 0);
 		trigger.batteryZRotation = 90;
 		trigger.delegateObject = turret.gameObject;
 		trigger.functionName = "powerOn";
 
-		GameObject teleport = make("Teleport", null, -2, -8);
-		box<BoxCollider2D>(teleport, 2, 1, true);
+		// A tilted rock that the archer pushes into the teleport on the ground, which sends it onto
+		// the wall.
+		GameObject rock = make("Rock", null, -2.8f, -3.68f, 12);
+		rock.transform.eulerAngles = new Vector3(0, 0, 20);
+		body(rock, false, 2);
+		collider<BoxCollider2D>(rock, 0.5f, 0.5f);
+		GameObject teleport = make("Teleport", null, -1, -3.5f);
+		collider<BoxCollider2D>(teleport, 2, 1, true);
 		var tp = teleport.AddComponent<TeleportScript>();
-		tp.teleportPoint = make("TeleportPoint", null, -2, 6).transform;
+		tp.teleportPoint = make("TeleportPoint", null, 4, 2.5f).transform;
 
 		var holder = make("Holder", null, 2, 6).AddComponent<HolderScript>();
 		holder.gameObject.AddComponent<LineRenderer>();
 		holder.lineRendererTarget = make("HolderTarget", null, 2, 3).transform;
 
 		GameObject lose = make("LoseTrigger", null, 0, -12);
-		box<BoxCollider2D>(lose, 60, 1, true);
+		collider<BoxCollider2D>(lose, 60, 1, true);
 		lose.AddComponent<LevelEndTrigger>().triggerLose = true;
 	}
 
 	private static void theEnd()
 	{
 		camera();
-		box<BoxCollider2D>(make("Ground", null, 0, -4.5f, 10), 40, 1);
+		collider<BoxCollider2D>(make("Ground", null, 0, -4.5f, 10), 40, 1);
 		var end = make("End").AddComponent<EndScript>();
 		end.creator = scientist(-2, -3.4f);
 		end.robot = archer("Robot", -6, -3.4f);

@@ -4,7 +4,7 @@ using Xunit;
 
 public class LevelTests : SceneTest
 {
-	private static Rigidbody2D Body => Bowman.GetComponent<Rigidbody2D>();
+	private static Rigidbody2D Body => Archer.GetComponent<Rigidbody2D>();
 
 	[Fact]
 	public void J11_Walk()
@@ -12,28 +12,28 @@ public class LevelTests : SceneTest
 		Load("Level3");
 		Call("Interface", "moveRight");
 		Seconds(0.5f);
-		Assert.True(Bowman.transform.position.x > -5);
-		Assert.InRange(Body.velocity.x, 1, Bowman.maxVelocity + 2);
-		Assert.True(Bowman.legsAnimator.GetBool("walk"));
-		Assert.Equal(0, Bowman.legs.eulerAngles.y);
+		Assert.True(Archer.transform.position.x > -5);
+		Assert.InRange(Body.velocity.x, 1, Archer.maxVelocity + 2);
+		Assert.True(Archer.legsAnimator.GetBool("walk"));
+		Assert.Equal(0, Archer.legs.eulerAngles.y);
 
 		Call("Interface", "moveLeft");
 		Step();
 		Assert.True(Body.velocity.x < 0);
-		Assert.Equal(180, Bowman.legs.eulerAngles.y);
-		Assert.Equal(180, Bowman.upperBody.eulerAngles.y);
+		Assert.Equal(180, Archer.legs.eulerAngles.y);
+		Assert.Equal(180, Archer.upperBody.eulerAngles.y);
 
 		Call("Interface", "stopMoving");
 		Step();
 		Assert.Equal(0, Body.velocity.x);
-		Assert.False(Bowman.legsAnimator.GetBool("walk"));
+		Assert.False(Archer.legsAnimator.GetBool("walk"));
 	}
 
 	[Fact]
 	public void J12_Jump()
 	{
 		Load("Level3");
-		float ground = Bowman.transform.position.y;
+		float ground = Archer.transform.position.y;
 		Call("Interface", "jump");
 		Step(5);
 		float speed = Body.velocity.y;
@@ -42,7 +42,7 @@ public class LevelTests : SceneTest
 		Step();
 		Assert.True(Body.velocity.y < speed);
 		Seconds(1.5f);
-		Assert.Equal(ground, Bowman.transform.position.y, 2);
+		Assert.Equal(ground, Archer.transform.position.y, 2);
 		Call("Interface", "jump");
 		Step();
 		Assert.True(Body.velocity.y > 0);
@@ -60,10 +60,10 @@ public class LevelTests : SceneTest
 		Step();
 		Input.SetTouch(0, 300, 360);
 		Step();
-		Assert.True(Bowman.bow_pull_arm.enabled);
-		Assert.True(Bowman.trajectoryContainer.activeSelf);
-		Assert.Equal(0, Bowman.bow_pull_arm.transform.localEulerAngles.z);
-		Vector3 firstPoint = Bowman.trajectoryPoints[0].position - Bowman.trajectoryContainer.transform.position;
+		Assert.True(Archer.bow_pull_arm.enabled);
+		Assert.True(Archer.trajectoryContainer.activeSelf);
+		Assert.Equal(0, Archer.bow_pull_arm.transform.localEulerAngles.z);
+		Vector3 firstPoint = Archer.trajectoryPoints[0].position - Archer.trajectoryContainer.transform.position;
 		Assert.Equal(120 * 0.2f * 0.1f, firstPoint.x, 3);
 
 		Input.LiftTouch(0);
@@ -71,8 +71,8 @@ public class LevelTests : SceneTest
 		ArrowScript arrow = FreeArrows().Single();
 		Assert.Null(arrow.transform.parent);
 		Assert.Equal(24, arrow.GetComponent<Rigidbody2D>().velocity.x, 2);
-		Assert.False(Bowman.trajectoryContainer.activeSelf);
-		Assert.NotNull(Bowman.bow_pull_arm.transform.Find("Arrow"));
+		Assert.False(Archer.trajectoryContainer.activeSelf);
+		Assert.NotNull(Archer.bow_pull_arm.transform.Find("Arrow"));
 	}
 
 	[Fact]
@@ -94,11 +94,11 @@ public class LevelTests : SceneTest
 	{
 		Load("Level3");
 		ArrowScript arrow = ShootAtWall();
-		Assert.False(Bowman.bowmanSupport.activeSelf);
-		Bowman.transform.position = arrow.arrowTail.transform.position + new Vector3(0, 1, 0);
+		Assert.False(Archer.bowmanSupport.activeSelf);
+		Archer.transform.position = arrow.arrowTail.transform.position + new Vector3(0, 1, 0);
 		Seconds(1);
-		Assert.True(Bowman.bowmanSupport.activeSelf);
-		Assert.Equal(arrow.arrowTail.transform.position, Bowman.bowmanSupport.transform.position);
+		Assert.True(Archer.bowmanSupport.activeSelf);
+		Assert.Equal(arrow.arrowTail.transform.position, Archer.bowmanSupport.transform.position);
 		Call("Interface", "moveLeft");
 		Step();
 		Assert.Equal(-300 * 0.5f / 3 / 60, Body.velocity.x, 3);
@@ -114,8 +114,8 @@ public class LevelTests : SceneTest
 		Call("Interface", "showArrowOptions");
 		Assert.True(Get<Animator>("Interface/Canvas/GameplayPanel/ButtonArrows/ArrowsButtonPanel").GetBool("showArrows"));
 		Press("Interface/Canvas/GameplayPanel/ButtonArrows/ArrowsButtonPanel/ButtonOpt2");
-		Assert.Equal(BowmanScript.ArrowType.ArrowTypeBomb, Bowman.arrowType);
-		Assert.Equal(BowmanScript.ArrowType.ArrowTypeBomb, Get<ArrowScript>("Bowman/upperBody/bow_pull_arm/Arrow").arrowType);
+		Assert.Equal(BowmanScript.ArrowType.ArrowTypeBomb, Archer.arrowType);
+		Assert.Equal(BowmanScript.ArrowType.ArrowTypeBomb, Get<ArrowScript>("Archer/upperBody/bow_pull_arm/Arrow").arrowType);
 		Assert.True(Find("ArrowsDemo/BombArrow").activeSelf);
 		Assert.False(Find("ArrowsDemo/OpenMenuDemo").activeSelf);
 	}
@@ -125,7 +125,7 @@ public class LevelTests : SceneTest
 	{
 		Load("Level3");
 		ArrowScript arrow = ShootAtWall(BowmanScript.ArrowType.ArrowTypeBomb);
-		Bowman.transform.position = new Vector3(2.5f, -3.4f, 0);
+		Archer.transform.position = new Vector3(2.5f, -3.4f, 0);
 		Assert.True(arrow.bombIsArmed);
 		Seconds(0.7f);
 		Assert.NotNull(arrow);
@@ -144,9 +144,10 @@ public class LevelTests : SceneTest
 	public void J18_RopeArrow()
 	{
 		Load("Level3");
-		ArrowScript arrow = ShootAtWall(BowmanScript.ArrowType.ArrowTypeRope);
-		var joint = Bowman.GetComponent<DistanceJoint2D>();
-		var line = Bowman.GetComponent<LineRenderer>();
+		ArrowScript arrow = ShootAtWall(BowmanScript.ArrowType.ArrowTypeRope, 300);
+		var joint = Archer.GetComponent<DistanceJoint2D>();
+		var line = Archer.GetComponent<LineRenderer>();
+		Vector2 anchor = arrow.arrowTypeMarks[2].transform.position;
 		Assert.True(joint.enabled);
 		Assert.Equal(Get<Rigidbody2D>("Wall"), joint.connectedBody);
 		Assert.Equal(2, line.positions.Length);
@@ -154,15 +155,29 @@ public class LevelTests : SceneTest
 		Seconds(0.5f);
 		Assert.Equal(9, line.positions.Length);
 
-		Call("Interface", "stopMoving");
-		Bowman.transform.position = new Vector3(-8, 3, 0);
-		Step();
+		// Walking away, the rope holds him and lifts him off the ground into a swing.
+		Call("Interface", "moveLeft");
+		float farthest = 0, highest = -10;
+		for (int i = 0; i < 60; i++)
+		{
+			Step();
+			farthest = Mathf.Max(farthest, ((Vector2)Archer.transform.position - anchor).magnitude);
+			highest = Mathf.Max(highest, Archer.transform.position.y);
+		}
+		Assert.InRange(farthest, joint.distance - 0.1f, joint.distance + 0.01f);
+		Assert.True(highest > -3);
+		Assert.Equal(2, line.positions.Length);
+
+		// In the air on the tight rope, sideways input gives one impulse, then no walking force.
+		Assert.False(Archer.touchingTheGround);
+		Vector2 before = Body.velocity;
 		Call("Interface", "moveRight");
 		Step();
-		float swing = Body.velocity.x;
+		Vector2 kick = Body.velocity - before;
+		before = Body.velocity;
 		Step();
-		Assert.NotEqual(0, swing);
-		Assert.Equal(swing, Body.velocity.x);
+		Assert.True(kick.magnitude > 0.3f);
+		Assert.True((Body.velocity - before).magnitude < 0.2f);
 
 		Call("Interface", "jump");
 		Call("Interface", "jump");
@@ -213,24 +228,37 @@ public class LevelTests : SceneTest
 	[Fact]
 	public void J21_PauseResumeReplayNext()
 	{
+		const string Panels = "Interface/Canvas/";
+		// A level started on its own knows no level count: next goes back to the menu.
+		Load("Level2");
+		Press(Panels + "CompletedPanel/Next");
+		Step();
+		Assert.Equal("MainScene", Application.loadedLevelName);
+
 		PlayerPrefs.SetFloat("Level1", 20);
 		PlayerPrefs.SetFloat("Level2", 20);
 		Load("MainScene");
 		Press("Canvas/ButtonsPanel/button2");
 		Step(2);
 		Assert.Equal("Level3", Application.loadedLevelName);
-
-		Call("Interface", "pauseButtonPressed");
+		Press(Panels + "GameplayPanel/Pause");
 		Assert.Equal(0, Time.timeScale);
-		Call("Interface", "resumeGame");
+		Assert.True(Find(Panels + "PausePanel").activeSelf);
+		Assert.False(Find(Panels + "GameplayPanel").activeSelf);
+		Press(Panels + "PausePanel/Resume");
 		Assert.Equal(1, Time.timeScale);
-		Call("Interface", "replayLevel");
+		Assert.False(Find(Panels + "PausePanel").activeSelf);
+		Assert.True(Find(Panels + "GameplayPanel").activeSelf);
+
+		GameObject level = Find("Interface");
+		Press(Panels + "PausePanel/Replay");
 		Step(2);
+		Assert.True(level == null);
 		Assert.Equal("Level3", Application.loadedLevelName);
-		Call("Interface", "goToNextLevel");
+		Press(Panels + "CompletedPanel/Next");
 		Step(2);
 		Assert.Equal("Level4", Application.loadedLevelName);
-		Call("Interface", "goToNextLevel");
+		Press(Panels + "CompletedPanel/Next");
 		Step();
 		Assert.Equal("MainScene", Application.loadedLevelName);
 
@@ -241,11 +269,15 @@ public class LevelTests : SceneTest
 		Load("MainScene");
 		Press("Canvas/ButtonsPanel/button3");
 		Step(2);
-		Call("Interface", "goToNextLevel");
+		Press(Panels + "CompletedPanel/Next");
 		Step(2);
 		Assert.Equal("TheEnd", Application.loadedLevelName);
 		Load("Level4");
-		Call("Interface", "goToNextLevel");
+		Press(Panels + "CompletedPanel/Next");
+		Step();
+		Assert.Equal("MainScene", Application.loadedLevelName);
+		Load("Level4");
+		Press(Panels + "FailedPanel/Levels");
 		Step();
 		Assert.Equal("MainScene", Application.loadedLevelName);
 	}
@@ -255,7 +287,7 @@ public class LevelTests : SceneTest
 	{
 		Load("Level3");
 		Seconds(1);
-		Bowman.transform.position = new Vector3(12, -3.4f, 0);
+		Archer.transform.position = new Vector3(12, -3.4f, 0);
 		Step();
 		Assert.Equal(0, Time.timeScale);
 		Assert.True(Find("Interface/Canvas/CompletedPanel").activeSelf);
@@ -265,7 +297,7 @@ public class LevelTests : SceneTest
 
 		Time.timeScale = 1;
 		Load("Level3");
-		Bowman.transform.position = new Vector3(0, -12, 0);
+		Archer.transform.position = new Vector3(0, -12, 0);
 		Step();
 		Assert.True(Find("Interface/Canvas/FailedPanel").activeSelf);
 		Assert.False(Find("Interface/Canvas/CompletedPanel").activeSelf);
@@ -283,7 +315,7 @@ public class LevelTests : SceneTest
 		Seconds(0.8f);
 		Assert.Equal(1, GameState.sharedInstance().collectedChips);
 		Assert.True(Get<Animator>("Chip").GetBool("collect"));
-		Bowman.transform.position = new Vector3(12, -3.4f, 0);
+		Archer.transform.position = new Vector3(12, -3.4f, 0);
 		Step();
 		Assert.Equal(2, PlayerPrefs.GetInt("cLevel2"));
 	}
@@ -295,23 +327,28 @@ public class LevelTests : SceneTest
 		Transform rotor = Find("Rotor").transform;
 		rotor.GetComponent<WallScript>().rotations = 0.25f;
 		Step();
-		Bowman.transform.position = new Vector3(-8.5f, 2.8f, 0);
+		Archer.transform.position = new Vector3(-8.5f, 2.8f, 0);
 		Seconds(1.2f);
 		Assert.Equal(-2, Get<Rigidbody2D>("Stone").velocity.x);
-		Assert.True(Bowman.transform.position.x < -8.55f);
+		Assert.True(Archer.transform.position.x < -8.55f);
 		Assert.InRange(rotor.eulerAngles.z, 20, 35);
+		// The turned rotor holds the archer up at its turned corners.
+		Archer.transform.position = new Vector3(-12, 4.2f, 0);
+		Step(12);
+		Assert.InRange(Archer.transform.position.y, 4.15f, 4.35f);
+		Assert.True(Archer.touchingTheGround);
 
 		Transform platform = Find("Platform").transform;
-		Bowman.transform.position = platform.position + new Vector3(0, 0.8f, 0);
+		Archer.transform.position = platform.position + new Vector3(0, 0.8f, 0);
 		Seconds(1);
-		Assert.Equal(platform, Bowman.transform.parent);
-		Assert.Equal(9.2f, platform.position.x, 1);
-		Assert.Equal(platform.position.x, Bowman.transform.position.x, 1);
+		Assert.Equal(platform, Archer.transform.parent);
+		Assert.Equal(9.4f, platform.position.x, 1);
+		Assert.Equal(platform.position.x, Archer.transform.position.x, 1);
 		Seconds(1.5f);
-		Assert.Equal(9.3f, platform.position.x, 1);
+		Assert.Equal(9.1f, platform.position.x, 1);
 		// A quarter turn a loop: the rotor swings to 90 degrees, then starts over.
 		Assert.InRange(rotor.eulerAngles.z, 80, 90);
-		Seconds(0.6f);
+		Seconds(0.4f);
 		Assert.InRange(rotor.eulerAngles.z, 0, 10);
 	}
 
@@ -342,30 +379,38 @@ public class LevelTests : SceneTest
 	public void J26_Battery()
 	{
 		Load("Level3");
-		Get<Rigidbody2D>("Battery").velocity = new Vector2(3, 0);
-		Seconds(1.5f);
+		ArrowScript arrow = ShootAtWall(aimY: 352);
+		Assert.Equal("Battery", arrow.transform.parent.name);
+		// The archer walks right and pushes the battery into its slot.
+		Call("Interface", "moveRight");
+		Seconds(3);
 		Transform battery = Find("Battery").transform;
+		Assert.True(arrow == null);
 		Assert.True(battery.GetComponent<Rigidbody2D>().isKinematic);
 		Assert.Equal(new Vector3(2.5f, -3.4f, 0), battery.position);
 		Assert.Equal(90, battery.eulerAngles.z, 2);
-		Assert.True(Get<TurretAI>("Turret").powered);
+		var turret = Get<TurretAI>("Turret");
+		Assert.True(turret.powered);
+		Assert.True(turret.transform.position.y > -3);
 	}
 
 	[Fact]
 	public void J27_Teleport()
 	{
 		Load("Level3");
-		Transform stone = Find("Stone").transform;
-		stone.position = new Vector3(-2, -8, 0);
-		stone.eulerAngles = new Vector3(0, 0, 30);
-		Step();
-		Assert.Equal(new Vector3(-2, 6, 0), stone.position);
-		Assert.Equal(0, stone.eulerAngles.z);
-		Assert.Equal(Vector2.zero, stone.GetComponent<Rigidbody2D>().velocity);
-
-		Bowman.transform.position = new Vector3(-2, -8, 0);
-		Step();
-		Assert.True(Bowman.transform.position.y < -8);
+		Transform rock = Find("Rock").transform, point = Find("TeleportPoint").transform;
+		// The archer walks right and pushes the tilted rock into the teleport.
+		Call("Interface", "moveRight");
+		for (int frames = 0; !rock.position.Equals(point.position); frames++)
+		{
+			Assert.True(frames < 300);
+			Step();
+		}
+		Assert.Equal(0, rock.eulerAngles.z);
+		Assert.Equal(Vector2.zero, rock.GetComponent<Rigidbody2D>().velocity);
+		Seconds(1);
+		Assert.True(Archer.transform.position.x > 0);
+		Assert.Equal(-3.4f, Archer.transform.position.y, 2);
 	}
 
 	[Fact]
@@ -384,12 +429,12 @@ public class LevelTests : SceneTest
 		Assert.True(turret.transform.position.y > -3);
 
 		Vector3 placed = turret.transform.position + new Vector3(-2, 0, 0);
-		Bowman.transform.position = placed;
+		Archer.transform.position = placed;
 		Step(12);
 		Assert.True(Get<TurretRadar>("Turret/Radar").enemyInSight);
 		Assert.True(turret.GetComponent<Animator>().GetBool("fire"));
 		Assert.InRange(Find("Turret/Radar").transform.eulerAngles.z, 320, 340);
-		Assert.True(Bowman.transform.position.x < placed.x);
+		Assert.True(Archer.transform.position.x < placed.x);
 	}
 
 	[Fact]
@@ -417,7 +462,7 @@ public class LevelTests : SceneTest
 	public void J32_ArrowLink()
 	{
 		Load("Level3");
-		Transform arrow = Object.Instantiate(Bowman.arrowPrefab);
+		Transform arrow = Object.Instantiate(Archer.arrowPrefab);
 		arrow.position = new Vector3(1, 1, 0);
 		Step();
 		var script = arrow.GetComponent<ArrowScript>();
@@ -460,7 +505,7 @@ public class LevelTests : SceneTest
 		Assert.Equal(5, ShownTip());
 		Assert.True(Find("Interface/Canvas/Tips/LadderTip").activeSelf);
 		Assert.NotNull(Get<iTween>("Interface/Canvas/Tips/LadderTip"));
-		Bowman.transform.position = arrow.arrowTail.transform.position + new Vector3(0, 1, 0);
+		Archer.transform.position = arrow.arrowTail.transform.position + new Vector3(0, 1, 0);
 		Seconds(1);
 		Assert.Equal(6, ShownTip());
 		Assert.False(Find("Interface/Canvas/Tips/LadderTip").activeSelf);
@@ -488,8 +533,8 @@ public class LevelTests : SceneTest
 		Load("Level3");
 		Drag(640, 360, 600, 360, 599, 360);
 		Assert.Empty(FreeArrows());
-		Assert.False(Find("Bowman/upperBody/bow_pull_arm/Arrow").activeSelf);
-		Assert.False(Bowman.bow_pull_arm.enabled);
+		Assert.False(Find("Archer/upperBody/bow_pull_arm/Arrow").activeSelf);
+		Assert.False(Archer.bow_pull_arm.enabled);
 	}
 
 	[Fact]
@@ -504,7 +549,7 @@ public class LevelTests : SceneTest
 		Call("Interface", "pauseButtonPressed");
 		Drag(640, 360, 600, 360, 480, 360);
 		Assert.Empty(FreeArrows());
-		Assert.False(Bowman.bow_pull_arm.enabled);
+		Assert.False(Archer.bow_pull_arm.enabled);
 	}
 
 	[Fact]
@@ -513,7 +558,7 @@ public class LevelTests : SceneTest
 		Load("Level3");
 		foreach (var (wall, cap) in new[] { (Get<WallScript>("Wall"), 10), (Get<WallScript>("Battery"), 5) })
 		{
-			var arrows = Enumerable.Range(0, cap + 1).Select(_ => Object.Instantiate(Bowman.arrowPrefab).gameObject).ToArray();
+			var arrows = Enumerable.Range(0, cap + 1).Select(_ => Object.Instantiate(Archer.arrowPrefab).gameObject).ToArray();
 			foreach (var arrow in arrows)
 			{
 				wall.addArrow(arrow);
@@ -545,7 +590,7 @@ public class LevelTests : SceneTest
 	{
 		Load("Level3");
 		Seconds(4);
-		Bowman.transform.position = new Vector3(14, -3.4f, 0);
+		Archer.transform.position = new Vector3(14, -3.4f, 0);
 		Seconds(1);
 		Assert.Equal(15 - 3.2f * 1280 / 720, Camera.main.transform.position.x, 2);
 	}
@@ -572,9 +617,9 @@ public class LevelTests : SceneTest
 	public void LevelEnd_KeepsTheBestChipsAndTime()
 	{
 		Load("Level3");
-		Bowman.transform.position = Find("Chip").transform.position;
+		Archer.transform.position = Find("Chip").transform.position;
 		Step(2);
-		Bowman.transform.position = new Vector3(12, -3.4f, 0);
+		Archer.transform.position = new Vector3(12, -3.4f, 0);
 		Step();
 		float best = PlayerPrefs.GetFloat("Level3");
 		Assert.Equal(2, PlayerPrefs.GetInt("cLevel2"));
@@ -582,7 +627,7 @@ public class LevelTests : SceneTest
 		Time.timeScale = 1;
 		Load("Level3");
 		Seconds(2);
-		Bowman.transform.position = new Vector3(12, -3.4f, 0);
+		Archer.transform.position = new Vector3(12, -3.4f, 0);
 		Step();
 		Assert.Equal(best, PlayerPrefs.GetFloat("Level3"));
 		Assert.Equal(2, PlayerPrefs.GetInt("cLevel2"));

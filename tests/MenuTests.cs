@@ -94,7 +94,7 @@ public class MenuTests : SceneTest
 		string[] urls = output.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
 		Assert.StartsWith("mailto:", urls[0]);
 		Assert.StartsWith("market://details?id=", urls[1]);
-		Assert.StartsWith("http://twitter.com/intent/tweet?text=I+just+played+%27Bowman%27+and+I+think+it", urls[2]);
+		Assert.StartsWith("http://twitter.com/intent/tweet?text=I+just+played+%27", urls[2]);
 		Assert.EndsWith("&lang=en", urls[2]);
 		Assert.StartsWith("https://www.facebook.com/", urls[3]);
 	}

@@ -42,7 +42,7 @@ public abstract class SceneTest
 
 	protected static void Press(string path) => Get<UnityEngine.UI.Button>(path).onClick.Invoke();
 
-	protected static BowmanScript Bowman => GameState.sharedInstance().bowman;
+	protected static BowmanScript Archer => GameState.sharedInstance().bowman;
 
 	/// <summary>A finger put down, dragged through the points a frame each, then lifted.</summary>
 	protected static void Drag(params float[] points)
@@ -60,11 +60,12 @@ public abstract class SceneTest
 	protected static ArrowScript[] FreeArrows() =>
 		GameObject.FindGameObjectsWithTag("Untagged").Select(o => o.GetComponent<ArrowScript>()).Where(a => a != null && a.fired).ToArray();
 
-	/// <summary>Shoots an arrow from the archer at the wall; it sticks low on the wall.</summary>
-	protected static ArrowScript ShootAtWall(BowmanScript.ArrowType type = BowmanScript.ArrowType.ArrowTypeNormal)
+	/// <summary>Shoots an arrow from the archer over the battery at the wall; it sticks low on the
+	/// wall, or higher for a smaller aimY.</summary>
+	protected static ArrowScript ShootAtWall(BowmanScript.ArrowType type = BowmanScript.ArrowType.ArrowTypeNormal, float aimY = 345)
 	{
-		Bowman.setArrowType(type);
-		Drag(640, 360, 600, 360, 560, 360, 480, 352);
+		Archer.setArrowType(type);
+		Drag(640, 360, 600, 360, 560, 360, 480, aimY);
 		ArrowScript arrow = FreeArrows().Last();
 		Seconds(1);
 		return arrow;

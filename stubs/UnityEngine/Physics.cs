@@ -1,6 +1,6 @@
 // Engine stand-in (not the engine): 2D bodies, colliders, queries and a plain physics step.
-// Shapes are axis-aligned boxes and circles; rotation of a shape is ignored, joints are kept but
-// not enforced.
+// A box is taken as the axis-aligned bounds of its turned corners, a circle as a circle; bodies
+// do not spin, and a distance joint is kept as a rope that stops its body going farther.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -49,14 +49,20 @@ namespace UnityEngine
 	{
 		public Vector2 size = Vector2.one;
 
+		// The bounds of the four corners after the transform's position, rotation and scale.
 		internal override (Vector2 min, Vector2 max) bounds
 		{
 			get
 			{
-				Vector3 scale = transform.lossyScale();
-				Vector2 half = new Vector2(Math.Abs(size.x * scale.x), Math.Abs(size.y * scale.y)) * 0.5f;
-				Vector2 center = transform.position;
-				return (center - half, center + half);
+				Vector2 center = transform.position, min = center, max = center;
+				double[,] linear = transform.worldLinear();
+				foreach (var corner in new[] { new Vector2(1, 1), new Vector2(1, -1), new Vector2(-1, 1), new Vector2(-1, -1) })
+				{
+					Vector2 p = center + (Vector2)Matrix.apply(linear, new Vector2(corner.x * size.x, corner.y * size.y) * 0.5f);
+					min = new Vector2(Math.Min(min.x, p.x), Math.Min(min.y, p.y));
+					max = new Vector2(Math.Max(max.x, p.x), Math.Max(max.y, p.y));
+				}
+				return (min, max);
 			}
 		}
 	}
@@ -250,6 +256,10 @@ namespace UnityEngine
 				body.transform.position += (Vector3)(body.velocity * dt);
 				body.force = Vector2.zero;
 			}
+			foreach (var joint in active.SelectMany(o => o.GetComponents<DistanceJoint2D>()).Where(j => j.enabled))
+			{
+				holdOnRope(joint);
+			}
 
 			var shapes = active.SelectMany(o => o.GetComponents<Collider2D>()).Where(c => c.live).Select(c =>
 			{
@@ -276,21 +286,20 @@ namespace UnityEngine
 						}
 						continue;
 					}
-					if (a.dynamic == b.dynamic || depth(a, b) <= -Skin)
+					if (!a.dynamic && !b.dynamic || ignoresLayer(a.collider, b.collider) || depth(a, b) <= -Skin)
 					{
 						continue;
 					}
 					touching.Add(pair);
-					Shape mover = a.dynamic ? a : b, other = a.dynamic ? b : a;
-					var o = overlap((mover.min, mover.max), (other.min, other.max));
+					var o = overlap((a.min, a.max), (b.min, b.max));
 					if (!contacts.Contains(pair))
 					{
-						Vector2 corner = new Vector2(Math.Max(mover.min.x, other.min.x), Math.Max(mover.min.y, other.min.y));
+						Vector2 corner = new Vector2(Math.Max(a.min.x, b.min.x), Math.Max(a.min.y, b.min.y));
 						began.Add((a.collider, b.collider, corner + new Vector2(Math.Max(o.x, 0), Math.Max(o.y, 0)) * 0.5f));
 					}
 					if (depth(a, b) > 0 && o.x > 0 && o.y > 0)
 					{
-						pushOut(mover, other, o, shapes);
+						pushOut(a, b, o, shapes);
 					}
 				}
 			}
@@ -314,28 +323,75 @@ namespace UnityEngine
 			contacts.UnionWith(touching);
 		}
 
-		// Moves the body out of the other shape along the shallower axis; the body loses the part
-		// of its velocity that went into the other shape.
-		private static void pushOut(Shape mover, Shape other, Vector2 o, List<Shape> shapes)
+		// The project's layer setting: an arrow (layer 8) and the player (layer 9) do not collide;
+		// the player stands on an arrow's tail (layer 20).
+		private static bool ignoresLayer(Collider2D a, Collider2D b) =>
+			(a.gameObject.layer, b.gameObject.layer) is (8, 9) or (9, 8);
+
+		// Keeps a body no farther from the joint's anchor than its distance: past it, the body is
+		// put back on the circle and loses its outward velocity.
+		private static void holdOnRope(DistanceJoint2D joint)
 		{
-			Rigidbody2D body = mover.body;
-			Vector2 shift = Vector2.zero, v = body.velocity;
-			if (o.x < o.y)
+			Rigidbody2D body = joint.GetComponent<Rigidbody2D>();
+			if (body == null || body.isKinematic)
 			{
-				shift.x = mover.center.x < other.center.x ? -o.x : o.x;
-				v.x = v.x * shift.x < 0 ? 0 : v.x;
+				return;
 			}
-			else
+			Vector2 anchor = joint.connectedBody != null ? joint.connectedBody.transform.TransformPoint(joint.connectedAnchor) : (Vector3)joint.connectedAnchor;
+			Vector2 offset = (Vector2)body.transform.position - anchor;
+			float length = offset.magnitude;
+			if (length <= joint.distance)
 			{
-				shift.y = mover.center.y < other.center.y ? -o.y : o.y;
-				v.y = v.y * shift.y < 0 ? 0 : v.y;
+				return;
 			}
-			body.transform.position += (Vector3)shift;
-			body.velocity = v;
-			foreach (var shape in shapes.Where(s => s.body == body))
+			Vector2 outward = offset / length;
+			body.transform.position += (Vector3)(outward * (joint.distance - length));
+			float speed = body.velocity.x * outward.x + body.velocity.y * outward.y;
+			if (speed > 0)
 			{
-				shape.min += shift;
-				shape.max += shift;
+				body.velocity -= outward * speed;
+			}
+		}
+
+		// Moves two shapes apart along the shallower axis: a dynamic body alone out of a static or
+		// kinematic one, two dynamic bodies each by the other's share of their masses. Along that
+		// axis they stop going into each other: a dynamic body alone stops, two go on together.
+		private static void pushOut(Shape a, Shape b, Vector2 o, List<Shape> shapes)
+		{
+			bool alongX = o.x < o.y;
+			bool aFirst = alongX ? a.center.x < b.center.x : a.center.y < b.center.y;
+			// The way a is pushed, away from b.
+			Vector2 away = alongX ? new Vector2(aFirst ? -1 : 1, 0) : new Vector2(0, aFirst ? -1 : 1);
+			float share = !a.dynamic ? 0 : !b.dynamic ? 1 : b.body.mass / (a.body.mass + b.body.mass);
+			move(a, away * ((alongX ? o.x : o.y) * share), shapes);
+			move(b, away * (-(alongX ? o.x : o.y) * (1 - share)), shapes);
+			float speedA = a.dynamic ? a.body.velocity.x * away.x + a.body.velocity.y * away.y : 0;
+			float speedB = b.dynamic ? b.body.velocity.x * away.x + b.body.velocity.y * away.y : 0;
+			if (speedA < speedB)
+			{
+				float together = speedA * (1 - share) + speedB * share;
+				if (a.dynamic)
+				{
+					a.body.velocity += away * (together - speedA);
+				}
+				if (b.dynamic)
+				{
+					b.body.velocity += away * (together - speedB);
+				}
+			}
+		}
+
+		private static void move(Shape shape, Vector2 shift, List<Shape> shapes)
+		{
+			if (!shape.dynamic)
+			{
+				return;
+			}
+			shape.body.transform.position += (Vector3)shift;
+			foreach (var moved in shapes.Where(s => s.body == shape.body))
+			{
+				moved.min += shift;
+				moved.max += shift;
 			}
 		}
 
