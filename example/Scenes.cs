@@ -143,30 +143,30 @@ public static class Scenes
 		go.AddComponent<LineRenderer>();
 		go.AddComponent<DistanceJoint2D>();
 		go.AddComponent<ArrowRopeHandler>();
-		var bowman = go.AddComponent<BowmanScript>();
-		bowman.moveForce = 300;
-		bowman.maxVelocity = 3;
+		var player = go.AddComponent<BowmanScript>();
+		player.moveForce = 300;
+		player.maxVelocity = 3;
 		collider<BoxCollider2D>(make("groundChecker", go.transform, 0, -0.65f), 0.5f, 0.1f);
 		Transform upperBody = make("upperBody", go.transform, 0, 0.2f).transform;
-		bowman.upperBody = upperBody;
-		bowman.head = make("head", upperBody, 0, 0.3f).transform;
+		player.upperBody = upperBody;
+		player.head = make("head", upperBody, 0, 0.3f).transform;
 		GameObject hands = make("hands", upperBody);
-		bowman.hands = hands.transform;
-		bowman.handsAnimator = hands.AddComponent<Animator>();
-		bowman.bow_pull_arm = sprite("bow_pull_arm", upperBody, 0.1f, 0.1f);
-		bowman.bow_hold_arm = sprite("bow_hold_arm", upperBody, 0.1f, 0.1f);
+		player.hands = hands.transform;
+		player.handsAnimator = hands.AddComponent<Animator>();
+		player.bow_pull_arm = sprite("bow_pull_arm", upperBody, 0.1f, 0.1f);
+		player.bow_hold_arm = sprite("bow_hold_arm", upperBody, 0.1f, 0.1f);
 		GameObject legs = make("legs", go.transform, 0, -0.4f);
-		bowman.legs = legs.transform;
-		bowman.legsAnimator = legs.AddComponent<Animator>();
-		bowman.trajectoryContainer = make("trajectory", upperBody, 0.27f, 0.15f);
-		bowman.trajectoryPoints = new Transform[5];
+		player.legs = legs.transform;
+		player.legsAnimator = legs.AddComponent<Animator>();
+		player.trajectoryContainer = make("trajectory", upperBody, 0.27f, 0.15f);
+		player.trajectoryPoints = new Transform[5];
 		for (int i = 0; i < 5; i++)
 		{
-			bowman.trajectoryPoints[i] = sprite("point" + i, bowman.trajectoryContainer.transform).transform;
+			player.trajectoryPoints[i] = sprite("point" + i, player.trajectoryContainer.transform).transform;
 		}
-		bowman.bowmanSupport = sprite("bowmanSupport", go.transform).gameObject;
-		bowman.arrowPrefab = arrowPrefab();
-		return bowman;
+		player.bowmanSupport = sprite("support", go.transform).gameObject;
+		player.arrowPrefab = arrowPrefab();
+		return player;
 	}
 
 	private static Transform arrowPrefab()
@@ -224,7 +224,7 @@ public static class Scenes
 			act.robot = archer("Robot", -11, 5);
 			collider<BoxCollider2D>(make("Balcony", null, -11, 4.3f, 10), 4, 0.4f);
 		}
-		BowmanScript bowman = archer("Archer", -6, -3.4f);
+		BowmanScript player = archer("Archer", -6, -3.4f);
 
 		GameObject face = make("Interface", tag: "GameController");
 		var touches = face.AddComponent<TouchesScript>();
@@ -267,7 +267,7 @@ public static class Scenes
 
 		if (name == "Level1")
 		{
-			level1(touches, bowman, cms);
+			level1(touches, player, cms);
 		}
 		else
 		{
@@ -275,11 +275,11 @@ public static class Scenes
 		}
 	}
 
-	private static void level1(TouchesScript touches, BowmanScript bowman, CameraMoveScript cms)
+	private static void level1(TouchesScript touches, BowmanScript player, CameraMoveScript cms)
 	{
 		var act = make("Act").AddComponent<Act1Script>();
 		act.creator = scientist(-9, -3.4f);
-		act.robot = bowman;
+		act.robot = player;
 		act.scrollAnimator = make("Scroll").AddComponent<Animator>();
 		act.bow = sprite("Bow", null, -8, -3.4f).gameObject;
 		act.cms = cms;

@@ -162,8 +162,7 @@ namespace UnityEngine
 	{
 		Began,
 		Moved,
-		Stationary,
-		Ended
+		Stationary
 	}
 
 	public struct Touch
