@@ -1,6 +1,7 @@
 // A small working replacement of the iTween tween library (no registry serves it), written from
 // its callers in src/: linear tweens on scaled time, one component per call, with loopType
-// none, loop or pingPong, and onComplete sent by name when a run that does not loop ends.
+// none, loop (each run starts over) or pingPong, and onComplete sent by name when a run that does
+// not loop ends.
 using System;
 using System.Collections;
 using System.Linq;
