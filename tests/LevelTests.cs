@@ -128,7 +128,7 @@ public class LevelTests : SceneTest
 		Archer.transform.position = new Vector3(2.5f, -3.4f, 0);
 		Assert.True(arrow.bombIsArmed);
 		Seconds(0.7f);
-		Assert.NotNull(arrow);
+		Assert.False(arrow == null);
 		while (arrow != null)
 		{
 			Step();
@@ -192,14 +192,14 @@ public class LevelTests : SceneTest
 		Drag(640, 360, 600, 360, 500, 260);
 		ArrowScript flying = FreeArrows().Single();
 		Seconds(2);
-		Assert.NotNull(flying);
+		Assert.False(flying == null);
 		Seconds(5);
 		Assert.True(flying == null);
 
-		Drag(640, 360, 600, 360, 600, 380);
+		Drag(640, 360, 640, 300, 640, 420);
 		ArrowScript resting = FreeArrows().Single();
 		Seconds(7);
-		Assert.NotNull(resting);
+		Assert.False(resting == null);
 		Seconds(1.2f);
 		Assert.True(resting == null);
 	}

@@ -299,7 +299,7 @@ namespace UnityEngine
 					}
 					if (depth(a, b) > 0 && o.x > 0 && o.y > 0)
 					{
-						pushOut(a, b, o, shapes);
+						pushOut(a, b, o, shapes, dt);
 					}
 				}
 			}
@@ -353,12 +353,24 @@ namespace UnityEngine
 			}
 		}
 
-		// Moves two shapes apart along the shallower axis: a dynamic body alone out of a static or
-		// kinematic one, two dynamic bodies each by the other's share of their masses. Along that
-		// axis they stop going into each other: a dynamic body alone stops, two go on together.
-		private static void pushOut(Shape a, Shape b, Vector2 o, List<Shape> shapes)
+		// Moves two shapes apart: a dynamic body alone out of a static or kinematic one along the axis
+		// on which they were apart before this step's move (its bounds less its velocity times the
+		// step), else along the shallower axis; two dynamic bodies along the shallower axis, each by
+		// the other's share of their masses. Along that axis they stop going into each other: a
+		// dynamic body alone stops, two go on together.
+		private static void pushOut(Shape a, Shape b, Vector2 o, List<Shape> shapes, float dt)
 		{
 			bool alongX = o.x < o.y;
+			if (a.dynamic != b.dynamic)
+			{
+				Shape moving = a.dynamic ? a : b, still = a.dynamic ? b : a;
+				Vector2 back = moving.body.velocity * dt;
+				Vector2 before = overlap((moving.min - back, moving.max - back), (still.min, still.max));
+				if (before.x <= 0 != before.y <= 0)
+				{
+					alongX = before.x <= 0;
+				}
+			}
 			bool aFirst = alongX ? a.center.x < b.center.x : a.center.y < b.center.y;
 			// The way a is pushed, away from b.
 			Vector2 away = alongX ? new Vector2(aFirst ? -1 : 1, 0) : new Vector2(0, aFirst ? -1 : 1);
