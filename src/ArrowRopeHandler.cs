@@ -144,8 +144,8 @@ public class ArrowRopeHandler : MonoBehaviour
 		_lineRenderer.enabled = true;
 
 		// The anchor is stored in wall-local space so it follows the wall as the wall moves or
-		// rotates.
-		_joint.connectedAnchor = wall.transform.InverseTransformPoint(pointD);
+		// rotates; a wall with no body holds it in world space.
+		_joint.connectedAnchor = wall != null ? wall.transform.InverseTransformPoint(pointD) : pointD;
 		_initialSqrDistance = _joint.distance;
 		_initialSqrDistance *= _initialSqrDistance;
 	}

@@ -250,13 +250,13 @@ public class BowmanScript : MonoBehaviour {
     public void jump()
     {
         // While the jump cooldown runs, a second jump press breaks the rope instead of jumping;
-        // the check below can then never trigger.
+        // in the air, only an archer on a rope jumps, so that a second press can untie him.
         if (!_allowJump) {
             untieRope();
             return;
         }
 
-        if (!_touchingTheGround && !_allowJump) {
+        if (!_touchingTheGround && !isRopedInTheAir()) {
             return;
         }
 
@@ -520,13 +520,14 @@ public class BowmanScript : MonoBehaviour {
                     return;
                 }
 
-                // change the arrow to site on
-                _sitedOnArrow = supportArrow;
                 ArrowScript arrowS = supportArrow.transform.parent.gameObject.GetComponent<ArrowScript>();
                 // arrow didn't hit a target, we need to wait until it hit a target
                 if (arrowS == null || !arrowS.didHit) {
                     return;
                 }
+
+                // change the arrow to site on
+                _sitedOnArrow = supportArrow;
 
                 bowmanSupport.SetActive(true);
                 UITipsScript tips = GameObject.FindGameObjectWithTag("GameController").GetComponent<TouchesScript>().uiTips;

@@ -31,12 +31,12 @@ public class CameraMoveScript : MonoBehaviour
         _mainCamera = Camera.main;
         
         float bottomDistance =
-            Mathf.Abs(mapBottomMargin.position.y)
-            + Mathf.Abs(mapTopMargin.position.y);
+            mapTopMargin.position.y
+            - mapBottomMargin.position.y;
         float minWidthMap = bottomDistance * _mainCamera.aspect / 2;
         float leftDistance =
-            Mathf.Abs(mapLeftMargin.position.x)
-            + Mathf.Abs(mapRightMargin.position.x);
+            mapRightMargin.position.x
+            - mapLeftMargin.position.x;
         float mapMidX = (mapLeftMargin.position.x + mapRightMargin.position.x) / 2;
 
         // Widens too-narrow levels around their middle to at least the screen width at full

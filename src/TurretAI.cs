@@ -49,6 +49,11 @@ public class TurretAI : MonoBehaviour
 			{
 				this.GetComponent<Rigidbody2D>().gravityScale = 1;
 				this._engineSound.volume = 0f;
+				// The push stops with the power; powered again, updatePosition starts it anew while
+				// the bowman is in sight.
+				this.CancelInvoke("hitBowman");
+				this._enemyWasInSight = false;
+				this._animator.SetBool("fire", false);
 			}
 		}
 	}
@@ -81,7 +86,7 @@ public class TurretAI : MonoBehaviour
 			this._soundEnabled=false;
 			this._engineSound.enabled = false;
 		}
-		else if(Time.timeScale > 0.5f && !this._soundEnabled)
+		else if(Time.timeScale >= 0.5f && !this._soundEnabled)
 		{
 			this._soundEnabled=true;
 			this._engineSound.enabled = true;
@@ -152,8 +157,7 @@ public class TurretAI : MonoBehaviour
 			{
 				// While waiting, only vertical force is applied, so the turret holds its x
 				// position.
-				distance.x = 0;
-				this._rigidBody2D.AddForce(distance*this.forceMultiplier);
+				this._rigidBody2D.AddForce(new Vector2(0f, distance.y)*this.forceMultiplier);
 			}
 			
 			Vector2 velocity = this._rigidBody2D.velocity;

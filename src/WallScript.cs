@@ -146,10 +146,12 @@ public class WallScript : MonoBehaviour
 	
 	void OnDestroy()
 	{
-		// Removing the tween also stops onComplete callbacks from reaching this object.
+		// Removing the tween also stops onComplete callbacks from reaching this object. A geared
+		// platform's tweens run on its parent.
 		_arrows.Clear();
 		//stop all motion
-		iTween iT = gameObject.GetComponent<iTween>();
+		GameObject tweened = type == WallScript.WallType.WallTypeGearedPlatform ? transform.parent.gameObject : gameObject;
+		iTween iT = tweened.GetComponent<iTween>();
 		if (iT != null)
 		{
 			Destroy(iT);
@@ -171,7 +173,7 @@ public class WallScript : MonoBehaviour
 		_arrows.Add(arrow);
 		// Kinematic walls keep up to 10 stuck arrows and moving ones 5. One arrow over the cap
 		// removes the oldest.
-		int maxArrows = _rigidBody2D.isKinematic ? 10 : 5;
+		int maxArrows = (_rigidBody2D == null || _rigidBody2D.isKinematic) ? 10 : 5;
 		if (_arrows.Count > maxArrows)
 		{
 			GameObject a = _arrows[0];
@@ -398,7 +400,7 @@ public class WallScript : MonoBehaviour
 		Vector2 pos = other.contacts[0].point;
 
 		//reset the platform to the position from the start of the frame...
-		if (!_rigidBody2D.isKinematic)
+		if (_rigidBody2D != null && !_rigidBody2D.isKinematic)
 		{
 			// Rolls back this frame's motion so wall and arrow are compared at the same moment.
 			transform.position = _previousPosition;
@@ -427,7 +429,7 @@ public class WallScript : MonoBehaviour
 		{
 			v = new Vector3(hit.point.x - arrowPosition.x, hit.point.y - arrowPosition.y, 0f);
 		}
-		else if (!_rigidBody2D.isKinematic)
+		else if (_rigidBody2D != null && !_rigidBody2D.isKinematic)
 		{
 			Vector3 arrowTailPosition = go.transform.TransformPoint(new Vector3(-0.32f, 0f, 0f));
 			

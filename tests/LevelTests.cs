@@ -46,6 +46,13 @@ public class LevelTests : SceneTest
 		Call("Interface", "jump");
 		Step();
 		Assert.True(Body.velocity.y > 0);
+
+		// In the air once the cooldown is over, with no rope, a press does not jump again.
+		Seconds(0.5f);
+		speed = Body.velocity.y;
+		Call("Interface", "jump");
+		Step();
+		Assert.True(Body.velocity.y < speed);
 	}
 
 	[Fact]
@@ -87,6 +94,17 @@ public class LevelTests : SceneTest
 		Vector3 stuckAt = arrow.transform.position;
 		Seconds(1);
 		Assert.Equal(stuckAt, arrow.transform.position);
+
+		// A wall with no body takes arrows too, and a rope arrow in it ties the archer to it.
+		Load("Level3");
+		Object.Destroy(Find("Wall"));
+		var block = new GameObject("Block") { layer = 18 };
+		block.transform.position = new Vector3(4, -1, 0);
+		block.AddComponent<BoxCollider2D>().size = new Vector2(1, 6);
+		block.AddComponent<WallScript>();
+		arrow = ShootAtWall(BowmanScript.ArrowType.ArrowTypeRope);
+		Assert.Equal("Block", arrow.transform.parent.name);
+		Assert.True(Archer.GetComponent<DistanceJoint2D>().enabled);
 	}
 
 	[Fact]
@@ -435,6 +453,13 @@ public class LevelTests : SceneTest
 		Assert.True(turret.GetComponent<Animator>().GetBool("fire"));
 		Assert.InRange(Find("Turret/Radar").transform.eulerAngles.z, 320, 340);
 		Assert.True(Archer.transform.position.x < placed.x);
+
+		// Powered off, the turret stops pushing him, in sight or not.
+		turret.powered = false;
+		Seconds(1);
+		float x = Archer.transform.position.x;
+		Seconds(1);
+		Assert.Equal(x, Archer.transform.position.x, 4);
 	}
 
 	[Fact]
