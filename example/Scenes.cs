@@ -255,7 +255,10 @@ public static class Scenes
 		}
 
 		collider<BoxCollider2D>(make("Ground", null, 0, -4.5f, 10), 40, 1);
-		wall("Wall", 4, -1, 1, 6, WallScript.WallType.WallTypeNomal);
+		// Levels 1 and 2 have normal arrows only: their wall is crossed from an arrow stuck in it, the
+		// later ones' with a rope arrow.
+		bool lowWall = name == "Level1" || name == "Level2";
+		wall("Wall", 4, lowWall ? -2.8f : -1, 1, lowWall ? 2.4f : 6, WallScript.WallType.WallTypeNomal);
 		GameObject chip = make("Chip", null, -4, -3.4f);
 		chip.AddComponent<Animator>();
 		chip.AddComponent<AudioSource>();
@@ -309,7 +312,8 @@ public static class Scenes
 		rotor.startAnimationOnPlay = true;
 		rotor.rotationSpeed = 4;
 		rotor.rotations = 1;
-		WallScript platform = wall("Platform", 7, 0, 2, 0.3f, WallScript.WallType.WallTypePlatform, "MovingPlatform");
+		// Reached from the top of the wall, and above the powered turret's way.
+		WallScript platform = wall("Platform", 7, 1.2f, 2, 0.3f, WallScript.WallType.WallTypePlatform, "MovingPlatform");
 		platform.startAnimationOnPlay = true;
 		platform.platformVector = new Vector2(3, 0);
 		platform.platformMoveTime = 3;
@@ -325,6 +329,9 @@ public static class Scenes
 		wall("Wall", 0.5f, 0, 0.3f, 0.3f, WallScript.WallType.WallTypeGearedPlatform, "MovingPlatform", geared.link.transform);
 		sprite("linkRenderWall", geared.link.transform, 0.5f);
 		sprite("linkRenderStone", geared.link.transform, 0.5f);
+		// A plain wall beside the geared platform's top, climbed with a rope arrow; the archer walks
+		// under it.
+		wall("HighWall", -7.2f, 0.5f, 0.6f, 3, WallScript.WallType.WallTypeNomal);
 		collider<BoxCollider2D>(make("Ledge", null, -7.9f, -1.6f, 10), 0.6f, 0.2f);
 		GameObject stone = make("Stone", null, -7.9f, -1.25f, 12);
 		body(stone, false, 2);

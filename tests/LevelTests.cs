@@ -303,15 +303,32 @@ public class LevelTests : SceneTest
 	[Fact]
 	public void J22_LevelEnd()
 	{
-		Load("Level3");
-		Seconds(1);
-		Archer.transform.position = new Vector3(12, -3.4f, 0);
+		// Level1 won by play: an arrow into the wall, a jump onto it, a jump over the wall and a walk
+		// to the end, collecting the chip on the way.
+		Load("Level1");
+		Input.SetTouch(1, 80, 80);
+		Call("Interface", "moveRight");
+		Step(100);
+		Call("Interface", "stopMoving");
+		Input.LiftTouch(1);
+		Step(30);
+		ShootAtWall(aimY: 330);
+		Call("Interface", "jump");
+		Step(15);
+		Call("Interface", "moveRight");
+		Step(40);
+		Call("Interface", "stopMoving");
+		Step(20);
+		Assert.True(Archer.bowmanSupport.activeSelf);
+		Call("Interface", "jump");
 		Step();
+		Call("Interface", "moveRight");
+		Seconds(4);
 		Assert.Equal(0, Time.timeScale);
 		Assert.True(Find("Interface/Canvas/CompletedPanel").activeSelf);
 		Assert.False(Find("Interface/Canvas/GameplayPanel").activeSelf);
-		Assert.InRange(PlayerPrefs.GetFloat("Level3"), 1, 1.1f);
-		Assert.Equal(1, PlayerPrefs.GetInt("cLevel2"));
+		Assert.Equal(Time.timeSinceLevelLoad, PlayerPrefs.GetFloat("Level1"));
+		Assert.Equal(2, PlayerPrefs.GetInt("cLevel0"));
 
 		Time.timeScale = 1;
 		Load("Level3");
