@@ -175,10 +175,9 @@ public class ArrowScript : MonoBehaviour
 		if (_bombTicks == 0)
 		{
 			// explode the bomb
-			float explosionForce = 1.66f;
+			float explosionRadius = 1.66f;
 			
-			// The 1.66 value is used as the blast radius, not as a force.
-			Collider2D[] colliders = Physics2D.OverlapCircleAll (transform.position, explosionForce);
+			Collider2D[] colliders = Physics2D.OverlapCircleAll (transform.position, explosionRadius);
 			Vector3 explosionLocation = bombMarkRenderer.gameObject.transform.position;
 			
 			foreach (Collider2D hit in colliders) 

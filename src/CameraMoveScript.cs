@@ -30,18 +30,18 @@ public class CameraMoveScript : MonoBehaviour
     {
         _mainCamera = Camera.main;
         
-        float bottomDistance =
+        float mapHeight =
             mapTopMargin.position.y
             - mapBottomMargin.position.y;
-        float minWidthMap = bottomDistance * _mainCamera.aspect / 2;
-        float leftDistance =
+        float minWidthMap = mapHeight * _mainCamera.aspect / 2;
+        float mapWidth =
             mapRightMargin.position.x
             - mapLeftMargin.position.x;
         float mapMidX = (mapLeftMargin.position.x + mapRightMargin.position.x) / 2;
 
         // Widens too-narrow levels around their middle to at least the screen width at full
         // height; this resets the margins' y and z to 0.
-        if (leftDistance < minWidthMap * 2) {
+        if (mapWidth < minWidthMap * 2) {
             mapLeftMargin.position = new Vector3(
                 mapMidX - minWidthMap
                 , 0

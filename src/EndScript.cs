@@ -40,15 +40,15 @@ public class EndScript : MonoBehaviour {
 		messagesScroll.vertical = true;
 		mainMenuBtnText.gameObject.transform.parent.gameObject.SetActive(true);
 
-		float targetXLocation = 8;
-		float moveTime = 20;
+		float moveTime = 8;
+		float targetXLocation = 20;
 
 		float distanceFromCreator = Mathf.Abs(creator.transform.position.x - robot.transform.position.x);
-		creator.moveToTime(moveTime, targetXLocation);
+		creator.moveToTime(targetXLocation, moveTime);
 
 		robot.legsAnimator.SetBool("walk", true);
 		robot.handsAnimator.SetBool("walk", true);
-		Hashtable args = iTween.Hash("easeType", "linear", "time", targetXLocation, "x", (moveTime - distanceFromCreator));
+		Hashtable args = iTween.Hash("easeType", "linear", "time", moveTime, "x", (targetXLocation - distanceFromCreator));
 		iTween.MoveTo(robot.gameObject, args);
 	}
 	

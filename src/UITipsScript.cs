@@ -147,10 +147,10 @@ public class UITipsScript : MonoBehaviour
 			
 			// Panel names are read as three characters followed by a 1-based number. For example,
 			// a suffix of 2 maps to index 1. Any other name makes int.Parse throw.
-			int name = int.Parse(tip.name.Substring(3));
-			name--;
+			int panelIndex = int.Parse(tip.name.Substring(3));
+			panelIndex--;
 			
-			if(name == index)
+			if(panelIndex == index)
 			{
 				tip.SetActive(true);
 			}

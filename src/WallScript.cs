@@ -454,8 +454,8 @@ public class WallScript : MonoBehaviour
 		}
 		
 		//replace the arrow so to look like it is in the platform
-		Vector3 diff = arrowScript.previousPosition + v;
-		go.transform.position = diff;
+		Vector3 stuckPosition = arrowScript.previousPosition + v;
+		go.transform.position = stuckPosition;
 		go.transform.parent = transform;
 		
 		//reset the scale 
