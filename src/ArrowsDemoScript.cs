@@ -51,18 +51,18 @@ public class ArrowsDemoScript : MonoBehaviour
 			return;
 		}
 
-		float finalLenght = 0;
+		float finalLength = 0;
 		
-		// set the _handMaterial _Lenght based on the hand position
+		// set the _handMaterial _Length based on the hand position
 		if (_tut_hand.localPosition.y < _initialHandPositionY)
 		{
 			// Example: the hand 0.4 below the start gives 0.62, and anything past about 0.65 below
 			// is clamped to 1.
-			finalLenght = (_initialHandPositionY - _tut_hand.localPosition.y) * 1.55f;
-			finalLenght = Mathf.Clamp(finalLenght, 0.0f, 1.0f);
+			finalLength = (_initialHandPositionY - _tut_hand.localPosition.y) * 1.55f;
+			finalLength = Mathf.Clamp(finalLength, 0.0f, 1.0f);
 		}
 		
-		_handMaterial.SetFloat("_Length", finalLenght);
+		_handMaterial.SetFloat("_Length", finalLength);
 	}
 
 	/// <summary>

@@ -48,15 +48,15 @@ public class GearedPlatformScript : MonoBehaviour
 		// A value of 1 divides by zero.
 		gap /= sideNrOfBlocks-1;
 		
-		Vector3 geardPos = this.transform.position;
+		Vector3 gearedPosition = this.transform.position;
 		//center
 		GameObject centerLink = this.link.transform.Find("Wall").gameObject;
-		WallScript sciptCenter = centerLink.GetComponent<WallScript>();
+		WallScript scriptCenter = centerLink.GetComponent<WallScript>();
 		// The prefab's own link is the first entry, and the clones below copy this flag. The false
 		// value marks links that startAnimation drives with the platform.
-		sciptCenter.startAnimationOnPlay = false;
-		sciptCenter.gearSpeed = this.rotationSpeed;
-		sciptCenter.gearHight = this._midHeight;
+		scriptCenter.startAnimationOnPlay = false;
+		scriptCenter.gearSpeed = this.rotationSpeed;
+		scriptCenter.gearHight = this._midHeight;
 		
 		this._links.Add(centerLink);
 		for(int i=1; i<sideNrOfBlocks; i++)
@@ -65,8 +65,8 @@ public class GearedPlatformScript : MonoBehaviour
 			otherBlockTransform.parent = this.transform;
 			
 			Vector3 p = otherBlockTransform.position;
-			p.x = geardPos.x;
-			p.y = geardPos.y - _midHeight + gap*i;
+			p.x = gearedPosition.x;
+			p.y = gearedPosition.y - _midHeight + gap*i;
 			p.z = centerLink.transform.position.z;
 			otherBlockTransform.position = p;
 			
@@ -82,8 +82,8 @@ public class GearedPlatformScript : MonoBehaviour
 			otherBlockTransform.parent = this.transform;
 			
 			Vector3 p = otherBlockTransform.position;
-			p.x = geardPos.x;
-			p.y = geardPos.y + _midHeight;
+			p.x = gearedPosition.x;
+			p.y = gearedPosition.y + _midHeight;
 			p.z = centerLink.transform.position.z;
 			otherBlockTransform.position = p;
 			
@@ -107,8 +107,8 @@ public class GearedPlatformScript : MonoBehaviour
 			otherBlockTransform.parent = this.transform;
 			
 			Vector3 p = otherBlockTransform.position;
-			p.x = geardPos.x;
-			p.y = geardPos.y + _midHeight - gap*i;
+			p.x = gearedPosition.x;
+			p.y = gearedPosition.y + _midHeight - gap*i;
 			p.z = centerLink.transform.position.z;
 			otherBlockTransform.position = p;
 			
@@ -124,8 +124,8 @@ public class GearedPlatformScript : MonoBehaviour
 			otherBlockTransform.parent = this.transform;
 			
 			Vector3 p = otherBlockTransform.position;
-			p.x = geardPos.x;
-			p.y = geardPos.y - _midHeight;
+			p.x = gearedPosition.x;
+			p.y = gearedPosition.y - _midHeight;
 			p.z = centerLink.transform.position.z;
 			otherBlockTransform.position = p;
 			
@@ -178,12 +178,12 @@ public class GearedPlatformScript : MonoBehaviour
 				continue;
 			}
 			
-			WallScript sciptCenter = centerLink.GetComponent<WallScript>();
+			WallScript scriptCenter = centerLink.GetComponent<WallScript>();
 			// Links started on their own are skipped, so no link is driven twice.
-			if(!sciptCenter.startAnimationOnPlay)
+			if(!scriptCenter.startAnimationOnPlay)
 			{
-				sciptCenter.changeDirection = this.changeDirection;	
-				sciptCenter.startAnimation();
+				scriptCenter.changeDirection = this.changeDirection;	
+				scriptCenter.startAnimation();
 			}
 		}
 		

@@ -6,18 +6,18 @@ public class LevelEndTrigger : MonoBehaviour
 	/// <summary>
 	/// Latches the trigger, so only the first player contact can end the level.
 	/// </summary>
-	private bool _didTigger = false;
+	private bool _didTrigger = false;
 	
 	void OnTriggerEnter2D(Collider2D other)
 	{
-		if(this._didTigger)
+		if(this._didTrigger)
 		{
 			return;
 		}
 		
 		if(other.gameObject.layer == 9) //LayerPlayer
 		{
-			this._didTigger = true;
+			this._didTrigger = true;
 			// Freezes gameplay. TouchesScript and TurretAI stop working while the time scale is
 			// below 0.5.
 			Time.timeScale = 0;

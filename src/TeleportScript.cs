@@ -20,14 +20,14 @@ public class TeleportScript : MonoBehaviour
 		WallScript wallScript = other.GetComponent<WallScript>();
 		Rigidbody2D otherRigidBody = other.GetComponent<Rigidbody2D>();
 		
-		bool isDynmicWall = other.gameObject.layer == 12  && otherRigidBody != null && !otherRigidBody.isKinematic;
+		bool isDynamicWall = other.gameObject.layer == 12  && otherRigidBody != null && !otherRigidBody.isKinematic;
 		
 		if(wallScript != null)
 		{
 			// Arrows stuck in a wall are removed before it jumps.
 			wallScript.destroyAllArrows();
 		}
-		else if(!isDynmicWall)
+		else if(!isDynamicWall)
 		{
 			return;
 		}

@@ -375,8 +375,8 @@ public class TouchesScript : MonoBehaviour
 		Time.timeScale = 1f;
 		
 		// The end scene is shown at most once, when the flag is 0 and every level is completed.
-		int didShownGameEd = PlayerPrefs.GetInt("didShowGameEnd");
-		if(didShownGameEd == 0)
+		int didShowGameEnd = PlayerPrefs.GetInt("didShowGameEnd");
+		if(didShowGameEnd == 0)
 		{
 			bool isGameCompleted = GameState.sharedInstance().didCompleteAllLevels();
 			if(isGameCompleted)
@@ -405,8 +405,8 @@ public class TouchesScript : MonoBehaviour
 	{
 		// Levels 1 and 2 (index 0 and 1) keep the arrow menu locked unless all levels are
 		// unlocked.
-		bool isSlowlyUnluckingArrows = GameState.sharedInstance().levelIndex == 0 || GameState.sharedInstance().levelIndex == 1;
-		if(isSlowlyUnluckingArrows && !GameState.sharedInstance().shouldUnlockAllLevels)
+		bool isSlowlyUnlockingArrows = GameState.sharedInstance().levelIndex == 0 || GameState.sharedInstance().levelIndex == 1;
+		if(isSlowlyUnlockingArrows && !GameState.sharedInstance().shouldUnlockAllLevels)
 		{
 			return;
 		}

@@ -26,7 +26,7 @@ public class WallScript : MonoBehaviour
 	public float gearsForceMultiplier = 1f;
 	private Collider2D[] _nearColliders = new Collider2D[4];
 
-	public float rotations; /// for rotor, otherightpicker: the additional rotation
+	public float rotations; /// for rotor: the additional rotation
 	public Vector2 platformVector; /// for platform, the direction of movement
 	public float platformMoveTime; /// for platform, the time needed to move on his vector
 	public int gearSpeed;
@@ -197,12 +197,12 @@ public class WallScript : MonoBehaviour
 		}
 	}
 	
-	public void removeArrow(GameObject arrowToremove)
+	public void removeArrow(GameObject arrowToRemove)
 	{
 		for (int i=0;i<_arrows.Count;i++)
 		{
 			GameObject a = _arrows[i];
-			if (a == arrowToremove)
+			if (a == arrowToRemove)
 			{
 				_arrows.RemoveAt(i);
 				i--;
@@ -301,21 +301,21 @@ public class WallScript : MonoBehaviour
 	void gearToNextStep()
 	{
 		//to which step to move?
-		Transform parentTransforn = transform.parent;
-		Vector3 currentEuler = parentTransforn.eulerAngles;
+		Transform parentTransform = transform.parent;
+		Vector3 currentEuler = parentTransform.eulerAngles;
 		// The 0.01 tolerance absorbs float drift left by tweens.
-		bool shouldRotate = Mathf.Abs(parentTransforn.localPosition.y) >= gearHight - 0.01f;
+		bool shouldRotate = Mathf.Abs(parentTransform.localPosition.y) >= gearHight - 0.01f;
 		if (shouldRotate && currentEuler.z != 0 && currentEuler.z != 180)
 		{
 			//calculate rotation endgle
-			bool targetsUp = parentTransforn.localPosition.y >= gearHight - 0.01f;
+			bool targetsUp = parentTransform.localPosition.y >= gearHight - 0.01f;
 			// The angle left to the rest angle is 180 at the top and 360 at the bottom. For
 			// example, at the top with z=120, 60 degrees remain, which takes a third of
 			// _180RotationTime.
 			float angle = targetsUp ? 180 - currentEuler.z : 360 - currentEuler.z;
 			float rotationTime = (angle*_180RotationTime)/180f;
 			// Exact comparison, so a position off by drift picks moveLinkUp.
-			string invokeName = parentTransforn.localPosition.y == gearHight ? "moveLinkDown" : "moveLinkUp";
+			string invokeName = parentTransform.localPosition.y == gearHight ? "moveLinkDown" : "moveLinkUp";
 			// Converted to turns for RotateBy. With changeDirection the turn goes the other way,
 			// covering the remaining 180 - angle.
 			float angle2 = angle/360;
@@ -343,18 +343,18 @@ public class WallScript : MonoBehaviour
 		// of localPosition is flipped.
 		if (currentEuler.z == 0)
 		{
-			target = gearHight - parentTransforn.localPosition.y;
+			target = gearHight - parentTransform.localPosition.y;
 			if (changeDirection)
 			{
-				target = -gearHight - parentTransforn.localPosition.y;
+				target = -gearHight - parentTransform.localPosition.y;
 			}
 		}
 		else
 		{
-			target = gearHight + parentTransforn.localPosition.y;
+			target = gearHight + parentTransform.localPosition.y;
 			if (changeDirection)
 			{
-				target = -gearHight + parentTransforn.localPosition.y;
+				target = -gearHight + parentTransform.localPosition.y;
 			}
 		}
 		// Time is proportional to distance: the full 2*gearHight takes gearSpeed seconds. For
@@ -404,9 +404,9 @@ public class WallScript : MonoBehaviour
 		{
 			// Rolls back this frame's motion so wall and arrow are compared at the same moment.
 			transform.position = _previousPosition;
-			Vector3 platEulea = transform.eulerAngles;
-			platEulea.z = _previousZAngle;
-			transform.eulerAngles = platEulea;
+			Vector3 platformEuler = transform.eulerAngles;
+			platformEuler.z = _previousZAngle;
+			transform.eulerAngles = platformEuler;
 		}
 		
 		//reset the arrow to the position it made the hit
