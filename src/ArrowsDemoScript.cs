@@ -116,8 +116,8 @@ public class ArrowsDemoScript : MonoBehaviour
 			{
 				// The climbing animation can only play for a bomb pick, and only when
 				// useBombToClimb is set.
-				Animator _bombArrowAnimator = _bombArrow.GetComponent<Animator>();
-				_bombArrowAnimator.SetBool("useBombToClimb", true);
+				Animator bombArrowAnimator = _bombArrow.GetComponent<Animator>();
+				bombArrowAnimator.SetBool("useBombToClimb", true);
 			}
 		}
 	}

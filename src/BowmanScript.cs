@@ -161,17 +161,17 @@ public class BowmanScript : MonoBehaviour {
                 }
             } else {
                 _rigidBody2D.AddForce(_moveVector * _moveDirection);
-                Vector2 _velocity = _rigidBody2D.velocity;
+                Vector2 velocity = _rigidBody2D.velocity;
                 // Caps horizontal speed at maxVelocity and forces its sign to the input direction,
                 // so pressing the other way reverses instantly.
-                _velocity.x = Mathf.Min(Mathf.Abs(_velocity.x), maxVelocity);
-                _velocity.x *= _moveDirection;
-                _rigidBody2D.velocity = _velocity;
+                velocity.x = Mathf.Min(Mathf.Abs(velocity.x), maxVelocity);
+                velocity.x *= _moveDirection;
+                _rigidBody2D.velocity = velocity;
             }
         } else if (!ropeHandler.ropeIsTight || touchingTheGround) {
-            Vector2 _limitedVelocity = _rigidBody2D.velocity;
-            _limitedVelocity.x *= damperSpeed;
-            _rigidBody2D.velocity = _limitedVelocity;
+            Vector2 limitedVelocity = _rigidBody2D.velocity;
+            limitedVelocity.x *= damperSpeed;
+            _rigidBody2D.velocity = limitedVelocity;
             if (damperSpeed > 0) {
                 damperSpeed -= Time.deltaTime;
                 damperSpeed = Mathf.Max(damperSpeed, 0);
@@ -463,10 +463,10 @@ public class BowmanScript : MonoBehaviour {
     private void checkIfBowmanIsTouchingTheGround()
     {
         int lastCollidersCount = _previousCollidersCount;
-        Vector2 _groundCheckerPos = _groundChecker.position;
-        Vector2 _groundCheckerStart = _groundCheckerPos + _groundCheckerCorner1;
-        Vector2 _groundCheckerEnd = _groundCheckerPos + _groundCheckerCorner2;
-        _previousCollidersCount = Physics2D.OverlapAreaNonAlloc(_groundCheckerStart, _groundCheckerEnd, _supportColliders, _groundMask);
+        Vector2 groundCheckerPos = _groundChecker.position;
+        Vector2 groundCheckerStart = groundCheckerPos + _groundCheckerCorner1;
+        Vector2 groundCheckerEnd = groundCheckerPos + _groundCheckerCorner2;
+        _previousCollidersCount = Physics2D.OverlapAreaNonAlloc(groundCheckerStart, groundCheckerEnd, _supportColliders, _groundMask);
         if (lastCollidersCount != _previousCollidersCount) {
             // A change in overlap count drops any platform parent; it is set again below if a
             // platform is still under the feet.

@@ -142,47 +142,47 @@ public class CameraMoveScript : MonoBehaviour
 
         Vector3 position = GameState.sharedInstance().bowman.transform.position;
         int limitedMargins = 0;
-        float _proposedPositionX = position.x;
+        float proposedPositionX = position.x;
         if (position.x - _horzExtent < _minX) {
-            _proposedPositionX = _minX + _horzExtent;
+            proposedPositionX = _minX + _horzExtent;
             limitedMargins++;
         }
         
-        if (_proposedPositionX + _horzExtent > _maxX) {
-            _proposedPositionX = _maxX - _horzExtent;
+        if (proposedPositionX + _horzExtent > _maxX) {
+            proposedPositionX = _maxX - _horzExtent;
             limitedMargins++;
-            if (_proposedPositionX - _horzExtent < _minX) {
-                _proposedPositionX = _minX + _horzExtent;
+            if (proposedPositionX - _horzExtent < _minX) {
+                proposedPositionX = _minX + _horzExtent;
                 limitedMargins++;
             }
         }
         
         // Two or more clamps mean the view is wider than the level, so it centres instead.
         if (limitedMargins >= 2) {
-            _proposedPositionX = _midX;
+            proposedPositionX = _midX;
         }
-        position.x = _proposedPositionX;
+        position.x = proposedPositionX;
 
-        float _proposedPositionY = position.y;
+        float proposedPositionY = position.y;
         limitedMargins = 0;
         if (position.y - _vertExtent < _minY) {
-            _proposedPositionY = _minY + _vertExtent;
+            proposedPositionY = _minY + _vertExtent;
             limitedMargins++;
         } 
         
-        if (_proposedPositionY + _vertExtent > _maxY) {
-            _proposedPositionY = _maxY - _vertExtent;
+        if (proposedPositionY + _vertExtent > _maxY) {
+            proposedPositionY = _maxY - _vertExtent;
             limitedMargins++;
-            if (_proposedPositionY - _vertExtent < _minY) {
-                _proposedPositionY = _minY + _vertExtent;
+            if (proposedPositionY - _vertExtent < _minY) {
+                proposedPositionY = _minY + _vertExtent;
                 limitedMargins++;
             } 
         }
         
         if (limitedMargins >= 2) {
-            _proposedPositionY = _midY;
+            proposedPositionY = _midY;
         }
-        position.y = _proposedPositionY;
+        position.y = proposedPositionY;
         position.z = -10;
         // xOffset is added after clamping, so it can push the view past the margins.
         position.x += xOffset;

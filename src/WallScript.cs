@@ -367,8 +367,8 @@ public class WallScript : MonoBehaviour
 			Invoke(selectorName, 0);
 			return;
 		}
-		Hashtable _args = iTween.Hash("easeType", "linear", "time", moveTime, "x", 0, "y", target, "onComplete", selectorName, "onCompleteTarget", gameObject);
-		iTween.MoveBy(transform.parent.gameObject, _args);
+		Hashtable moveArgs = iTween.Hash("easeType", "linear", "time", moveTime, "x", 0, "y", target, "onComplete", selectorName, "onCompleteTarget", gameObject);
+		iTween.MoveBy(transform.parent.gameObject, moveArgs);
 	}
 	
 	//does not work for moving targets !
