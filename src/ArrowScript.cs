@@ -219,7 +219,7 @@ public class ArrowScript : MonoBehaviour
 				rb.velocity = direction;
 			}
 
-			Transform explosionTransform = (Transform)Instantiate(explosionPrefab);
+			Transform explosionTransform = Instantiate(explosionPrefab);
 			
 			// set the position of the explosion
 			explosionTransform.position = arrowTypeMarks[1].transform.position;

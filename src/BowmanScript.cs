@@ -569,7 +569,7 @@ public class BowmanScript : MonoBehaviour {
         // set upper body direction
         if (upperBodyDirection != BodyDirection.BodyDirectionPrevious) {
             Vector3 angles = upperBody.eulerAngles;
-            angles.y = ((int)upperBodyDirection == 0) ? 180 : 0;
+            angles.y = (upperBodyDirection == BodyDirection.BodyDirectionLeft) ? 180 : 0;
             
             upperBody.eulerAngles = angles;
             _currentUpperBodyDirection = upperBodyDirection;
@@ -578,7 +578,7 @@ public class BowmanScript : MonoBehaviour {
         // set legs direction
         if (legsDirection != BodyDirection.BodyDirectionPrevious) {
             Vector3 angles = legs.eulerAngles;
-            angles.y = ((int)legsDirection == 0) ? 180 : 0;
+            angles.y = (legsDirection == BodyDirection.BodyDirectionLeft) ? 180 : 0;
 
             legs.eulerAngles = angles;
             _currentLegsDirection = legsDirection;

@@ -61,7 +61,7 @@ public class GearedPlatformScript : MonoBehaviour
 		this._links.Add(centerLink);
 		for(int i=1; i<sideNrOfBlocks; i++)
 		{
-			Transform otherBlockTransform = (Transform)Object.Instantiate(this.link.transform); 
+			Transform otherBlockTransform = Object.Instantiate(this.link.transform); 
 			otherBlockTransform.parent = this.transform;
 			
 			Vector3 p = otherBlockTransform.position;
@@ -78,7 +78,7 @@ public class GearedPlatformScript : MonoBehaviour
 		float edgeShift = 180F/(edgeNrOfBlocks+1);
 		for(int i=0; i<edgeNrOfBlocks; i++)
 		{
-			Transform otherBlockTransform = (Transform)Object.Instantiate(this.link.transform); 
+			Transform otherBlockTransform = Object.Instantiate(this.link.transform); 
 			otherBlockTransform.parent = this.transform;
 			
 			Vector3 p = otherBlockTransform.position;
@@ -103,7 +103,7 @@ public class GearedPlatformScript : MonoBehaviour
 		// the prefab link plus sideNrOfBlocks-1 clones.
 		for(int i=0; i<sideNrOfBlocks; i++)
 		{
-			Transform otherBlockTransform = (Transform)Object.Instantiate(this.link.transform); 
+			Transform otherBlockTransform = Object.Instantiate(this.link.transform); 
 			otherBlockTransform.parent = this.transform;
 			
 			Vector3 p = otherBlockTransform.position;
@@ -120,7 +120,7 @@ public class GearedPlatformScript : MonoBehaviour
 		
 		for(int i=0; i<edgeNrOfBlocks; i++)
 		{
-			Transform otherBlockTransform = (Transform)Object.Instantiate(this.link.transform); 
+			Transform otherBlockTransform = Object.Instantiate(this.link.transform); 
 			otherBlockTransform.parent = this.transform;
 			
 			Vector3 p = otherBlockTransform.position;

@@ -44,7 +44,7 @@ public class MainSceneUI : MonoBehaviour {
 		Color greyColor = new Color(0.4f, 0.4f, 0.4f, 1f);
 		for (int i=0;i<nrOfLevels;i++)
 		{
-			Transform button = (Transform)Instantiate(levelButtonPrefab);
+			Transform button = Instantiate(levelButtonPrefab);
 			button.SetParent(buttonsPanel);
 			button.localScale = scale;
 			button.localPosition = startLocation;
@@ -202,8 +202,8 @@ public class MainSceneUI : MonoBehaviour {
 	
 	public void openLevelAtIndex(int levelIndex)
 	{
-		Transform go = buttonsPanel.FindChild("button" + levelIndex);
-		Image lockImg = go.Find("Image").GetComponent<Image>();
+		Transform levelButton = buttonsPanel.FindChild("button" + levelIndex);
+		Image lockImg = levelButton.Find("Image").GetComponent<Image>();
 		if (lockImg.enabled)
 		{
 			//locked
@@ -213,8 +213,7 @@ public class MainSceneUI : MonoBehaviour {
 		GameState.sharedInstance().levelIndex = levelIndex;
 		
 		//show a loading text
-		Transform go2 = buttonsPanel.Find("button" + levelIndex);
-		Text t = go2.Find("Text").GetComponent<Text>();
+		Text t = levelButton.Find("Text").GetComponent<Text>();
 		t.text = "Loading...";
 		t.fontSize = 36;
 

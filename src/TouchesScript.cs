@@ -115,8 +115,7 @@ public class TouchesScript : MonoBehaviour
 			}
 		}
 		
-		Transform t = Camera.main.transform;
-		this._cameraMoveScript = t.GetComponent<CameraMoveScript>();
+		this._cameraMoveScript = Camera.main.GetComponent<CameraMoveScript>();
 		if(this._cameraMoveScript == null)
 		{
 			Debug.Log ("no camera");
