@@ -255,8 +255,8 @@ public static class Scenes
 		}
 
 		collider<BoxCollider2D>(make("Ground", null, 0, -4.5f, 10), 40, 1);
-		// Levels 1 and 2 have normal arrows only: their wall is crossed from an arrow stuck in it, the
-		// later ones' with a rope arrow.
+		// Levels 1 and 2 have normal arrows only, so their wall is low enough to cross from an arrow
+		// stuck in it; the later levels' wall is crossed with a rope arrow.
 		bool lowWall = name == "Level1" || name == "Level2";
 		wall("Wall", 4, lowWall ? -2.8f : -1, 1, lowWall ? 2.4f : 6, WallScript.WallType.WallTypeNomal);
 		GameObject chip = make("Chip", null, -4, -3.4f);
